@@ -242,11 +242,11 @@ namespace MidaDor
                             		(Utility.cameraRoll.updateDataHandler != null))
                                 Utility.cameraRoll.updateForm.Invoke(Utility.cameraRoll.updateDataHandler);
 
-							// Any upload that returns false becomes Failed and is not retried,
+							// Any upload that returns false becomes Error and is not retried,
 							// since only Queued photos are picked up.
 							photo.Value.cloudState = Utility.dropBox.UploadFile(
 							          photo.Value.fileName,
-							          cloudPath)?CloudStates.Uploaded:CloudStates.Failed;	// add correct subfolder
+							          cloudPath)?CloudStates.Uploaded:CloudStates.Error;	// add correct subfolder
 							
                            	// update UI
                             if ((Utility.cameraRoll.updateForm != null) && !Utility.cameraRoll.updateForm.IsDisposed &&

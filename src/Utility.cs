@@ -102,9 +102,9 @@ namespace MidaDor
 
         public static string getHomeDir()
         {
-            // CodeBase is a path to the executing assembly, so this is the folder the program runs
-            // from.
-            return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // CodeBase is a URI of the executing assembly; its local path's folder is the one the
+            // program runs from.
+            return System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
         }
 
         public static string getListsDir()
@@ -198,7 +198,8 @@ namespace MidaDor
             }
             finally
             {
-                Marshal.ReleaseComObject(pImage);
+                if (Marshal.IsComObject(pImage))
+                    Marshal.ReleaseComObject(pImage);
             }
             return thumbnail;
         }

@@ -14,6 +14,7 @@ namespace MidaDor
 		#region Private Data 
 		private System.ComponentModel.IContainer components;
 		private MainMenu mainMenu1;
+		private MenuItem menuOK;
 		private MenuItem menuItem1;
 		private ImageList imageListAttributes;
 		private Label lblListName;
@@ -93,7 +94,7 @@ namespace MidaDor
 			lvAttributes.Invalidate();
 		}
 
-		private void lvAttributes_DrawItem(object sender, DrawListViewItemEventArgs e)
+		private void lvAttributes_DrawItem(object sender, MidaDor.Controls.DrawListViewItemEventArgs e)
 		{
 			Utility.DrawSettingsItem(e, imageListAttributes.Images[(int)e.Item.Tag], null);
 		}
@@ -115,6 +116,11 @@ namespace MidaDor
 		private void lvAttributes_ItemActivate(object sender, EventArgs e)
 		{
 			openValueEntry();
+		}
+
+		private void menuOK_Click(object sender, EventArgs e)
+		{
+			this.DialogResult = DialogResult.OK;
 		}
 
 		private void menuItem1_Click(object sender, EventArgs e)
@@ -209,6 +215,7 @@ namespace MidaDor
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmAttributes));
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
+			this.menuOK = new System.Windows.Forms.MenuItem();
 			this.menuItem1 = new System.Windows.Forms.MenuItem();
 			this.menuItem2 = new System.Windows.Forms.MenuItem();
 			this.menuHelp = new System.Windows.Forms.MenuItem();
@@ -221,8 +228,14 @@ namespace MidaDor
 			// 
 			// mainMenu1
 			// 
+			this.mainMenu1.MenuItems.Add(this.menuOK);
 			this.mainMenu1.MenuItems.Add(this.menuItem1);
 			this.mainMenu1.MenuItems.Add(this.menuItem2);
+			// 
+			// menuOK
+			// 
+			this.menuOK.Text = "OK";
+			this.menuOK.Click += new System.EventHandler(this.menuOK_Click);
 			// 
 			// menuItem1
 			// 

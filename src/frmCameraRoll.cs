@@ -312,7 +312,7 @@ namespace MidaDor
             }
         }
 
-        private void listView_DrawItem(object sender, DrawListViewItemEventArgs e)
+        private void listView_DrawItem(object sender, MidaDor.Controls.DrawListViewItemEventArgs e)
         {
             int width = Settings.highDPI ? 56 : 28;
             PhotoInfo photoInfo = e.Item.Tag as PhotoInfo;

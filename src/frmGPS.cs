@@ -8,7 +8,6 @@ using System.Globalization;
 using ppc = Microsoft.WindowsCE.Forms;
 using MidaDor;
 using MidaDor.Location;
-using OpenNETCF.IO.Serial;
 
 using System.Linq;
 
@@ -535,7 +534,7 @@ namespace MidaDor
 					string oldFullFilename = System.IO.Path.Combine(Settings.CameraFolder, pi.fileName);
 					string fullFilename = oldFullFilename;
 
-					if (Settings.FilenameAttribute != Settings.FilenameAttrbuteValues.None)
+					if (Settings.FilenameAttribute != UniqueIdEnum.None)
 					{
 						// Use the picture tooltip
 						string filename = frm.photoAttrList.AttributeValue(Settings.FilenameAttribute);
@@ -561,7 +560,7 @@ namespace MidaDor
 						pi.cloudState = CloudStates.Queued;
 
 
-					Utility.cameraRoll.photoList.Add(System.IO.Path.GetFileName(fullFilename), pi);
+					Utility.cameraRoll.photoList[System.IO.Path.GetFileName(fullFilename)] = pi;
 					Utility.loadAllThumbnailsInBackground();
 				}
 			}

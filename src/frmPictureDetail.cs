@@ -35,6 +35,10 @@ namespace MidaDor
         public frmPictureDetail()
         {
             InitializeComponent();
+            // The photo loader thread starts as soon as PhotoFilename is set, before the form is
+            // shown, and Invokes showThumbHandler; both the handler and the window must exist.
+            showThumbHandler = new EventHandler(showThumb);
+            CreateHandle();
         }
 
         public int photoNum
@@ -151,12 +155,12 @@ namespace MidaDor
 
                 // Images from a previous picture are released before being replaced, so switching
                 // pictures does not keep the old COM images alive.
-                if (_thumbPhoto != null)
+                if (_thumbPhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_thumbPhoto))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_thumbPhoto);
                 }
 
-                if (_imagePhoto != null)
+                if (_imagePhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_imagePhoto))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_imagePhoto);
                 }
@@ -190,7 +194,7 @@ namespace MidaDor
             if (Settings.Cloud_Provider == "DropBox")
             {
                 PhotoInfo pi = Utility.cameraRoll.photoList[_photoFilename];
-                if (pi != null && pi.cloudState != CloudStates.Unprocessed)
+                if (pi != null && pi.cloudState != CloudStates.None)
                 {
                     // The cloud state's numeric value is used directly as the image index, so both
                     // cloud image lists must hold one image per state in enum order.
@@ -275,7 +279,6 @@ namespace MidaDor
             Utility.cameraRoll.updateForm = this;
 
             updateMapHandler = new EventHandler(updateMap);
-            showThumbHandler = new EventHandler(showThumb);
 
             // The map starts hidden, so this sets up the attribute view and disables the map-only
             // menu items.
@@ -400,12 +403,12 @@ namespace MidaDor
 
         private void frmPictureDetail_Closed(object sender, EventArgs e)
         {
-            if (_thumbPhoto != null)
+            if (_thumbPhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_thumbPhoto))
             {
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(_thumbPhoto);
             }
 
-            if (_imagePhoto != null)
+            if (_imagePhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_imagePhoto))
             {
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(_imagePhoto);
             }

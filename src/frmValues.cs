@@ -108,6 +108,11 @@ namespace MidaDor
 
         }
 
+        private void menuOK_Click(object sender, EventArgs e)
+        {
+            this.DialogResult = DialogResult.OK;
+        }
+
         /// <summary>
         /// Cancel restores the value held when attr was set, undoing any earlier writes to
         /// attr.Value.
@@ -205,6 +210,7 @@ namespace MidaDor
         private System.ComponentModel.IContainer components;
 
         private System.Windows.Forms.MainMenu mainMenu1;
+        private System.Windows.Forms.MenuItem menuOK;
         private System.Windows.Forms.MenuItem menuItem1;
         private System.Windows.Forms.ImageList imageListValues;
         private Panel panel1;
@@ -223,6 +229,7 @@ namespace MidaDor
             System.Windows.Forms.ListViewItem listViewItem2 = new System.Windows.Forms.ListViewItem();
             System.Windows.Forms.ListViewItem listViewItem3 = new System.Windows.Forms.ListViewItem();
             this.mainMenu1 = new System.Windows.Forms.MainMenu();
+            this.menuOK = new System.Windows.Forms.MenuItem();
             this.menuItem1 = new System.Windows.Forms.MenuItem();
             this.menuHelp = new System.Windows.Forms.MenuItem();
             this.imageListValues = new System.Windows.Forms.ImageList();
@@ -237,8 +244,14 @@ namespace MidaDor
             // 
             // mainMenu1
             // 
+            this.mainMenu1.MenuItems.Add(this.menuOK);
             this.mainMenu1.MenuItems.Add(this.menuItem1);
             this.mainMenu1.MenuItems.Add(this.menuHelp);
+            // 
+            // menuOK
+            // 
+            this.menuOK.Text = "OK";
+            this.menuOK.Click += new System.EventHandler(this.menuOK_Click);
             // 
             // menuItem1
             // 

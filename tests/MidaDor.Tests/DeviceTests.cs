@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using MidaDor;
+using MidaDor.Controls;
+using Xunit;
+
+namespace MidaDor.Tests
+{
+    public class DeviceTests : TestBase
+    {
+        private static string Rmc(string lat)
+        {
+            return "$GPRMC,065036.453,A," + lat + ",N,08421.1820,W,0.19,267.22,140907,0.1,E,D*06";
+        }
+
+        private frmGPS StartGps(params string[] nmea)
+        {
+            string file = Path.Combine(folder, "gps.nmea");
+            File.WriteAllLines(file, nmea);
+            Environment.SetEnvironmentVariable("MIDADOR_NMEA", file);
+            Settings.gps_port = "Internal";
+            Settings.GPSLocked = false;
+            frmGPS gps = new frmGPS();
+            gps.Show();
+            return gps;
+        }
+
+        [Fact]
+        public void GpsScreenShowsTheInternalGpsFix()
+        {
+            Settings.CoordinateUnits = 0;
+            Settings.AltitudeFormat = Settings.AltitudeFormats.Meters;
+            frmGPS gps = StartGps(Rmc("3740.0521"), "$GPGGA,065036.453,3740.0521,N,08421.1820,W,2,06,1.2,251.3,M,,,,*00",
+                "$GPGSA,A,3,29,13,25,27,03,11,,,,,,,6.6,1.2,5.7*34", "$GPGSV,3,1,10,28,68,168,28*72", Rmc("3740.0521"));
+
+            Label altitude = Ui.Get<Label>(gps, "lblAltitude");
+            Ui.WaitFor(() => altitude.Text == "251.3 m", 5);
+            Assert.Equal("N 37.667535°", Ui.Get<Label>(gps, "lblLat").Text);
+            Assert.Equal("W 84.353033°", Ui.Get<Label>(gps, "lblLon").Text);
+            Assert.Equal("3d diff - sats : 6/10", Ui.Get<Label>(gps, "lblSats").Text);
+            Assert.Equal(new DateTime(2007, 9, 14, 6, 50, 36, 453, DateTimeKind.Utc), Utility.CurPoint.Time);
+            gps.Close();
+        }
+
+        [Fact]
+        public void AverageAndLockHoldThePoint()
+        {
+            frmGPS gps = StartGps(Rmc("1000.0000"), Rmc("1100.0000"), Rmc("1200.0000"), Rmc("1300.0000"));
+            Label lat = Ui.Get<Label>(gps, "lblLat");
+            Ui.WaitFor(() => Utility.CurPoint.Lat == 10, 5);
+
+            Ui.Click(Ui.Get<MenuItem>(gps, "menuItem4"));
+            Label misc = Ui.Get<Label>(gps, "lblMisc");
+            Ui.WaitFor(() => misc.Text == "Points Averaged = 2", 5);
+            Assert.Equal(Settings.FormatLat(11.5), lat.Text);
+
+            Ui.Click(Ui.Get<MenuItem>(gps, "menuItem3"));
+            Assert.False(Settings.GPSAveraged);
+            System.Threading.Thread.Sleep(1500);
+            Application.DoEvents();
+            Assert.Equal(12, Utility.CurPoint.Lat);
+            gps.Close();
+            Settings.GPSLocked = false;
+        }
+
+        [Fact]
+        public void TakePictureStoresTheFixAndValuesInTheNamedPhoto()
+        {
+            Settings.GroupPhotos = false;
+            Settings.FilenamePrefix = "Survey";
+            Settings.FilenameAttribute = UniqueIdEnum.Memo01;
+            Settings.DefaultList = AttributeList.DefaultList;
+            GpsPoint fix = new GpsPoint() { Lat = 37.5, Lon = -84.25, Fix = 3, Time = new DateTime(2026, 6, 1, 10, 20, 30, DateTimeKind.Utc) };
+
+            Ui.Respond<frmAttributes>(() => Camera.take_picture(null, fix), form => Ui.FillAttributes(form, "A7"));
+
+            string name = "Survey A7 " + fix.Time.ToLocalTime().ToString("yyyy-MM-dd HH_mm_ss") + ".jpg";
+            Assert.True(File.Exists(Path.Combine(folder, name)));
+            Assert.Equal(fix.Time, Utility.cameraRoll.photoList[name].gpsPoint.Time);
+            AttributeList values;
+            GpsPoint point;
+            Utility.getPictureAttributes(name, out values, out point);
+            Assert.Equal("A7", values.AttributeValue(UniqueIdEnum.Memo01));
+            Assert.Equal("Fence", values.AttributeValue(UniqueIdEnum.Memo02));
+            Assert.Equal(37.5, point.Lat);
+            Settings.FilenameAttribute = UniqueIdEnum.None;
+        }
+
+        [Fact]
+        public void RequiredFieldKeepsTheAttributeFormOpen()
+        {
+            frmAttributes form = new frmAttributes() { photoAttrListName = AttributeList.DefaultList };
+            form.Show();
+            form.DialogResult = DialogResult.OK;
+
+            form.Close();
+            Assert.Equal("Error", messages.Single());
+            Assert.True(form.Visible);
+
+            form.photoAttrList.AttrList.First(a => a.Required).Value = "x";
+            form.Close();
+            Assert.True(form.IsDisposed);
+        }
+
+        [Fact]
+        public void GroupPhotosWaitForEndGroupAndShareOneSetOfValues()
+        {
+            Settings.GroupPhotos = true;
+            Settings.GroupPhotosList.Clear();
+            Settings.FilenameAttribute = UniqueIdEnum.None;
+            Camera.take_picture(null, new GpsPoint() { Time = new DateTime(2026, 6, 1, 10, 0, 0, DateTimeKind.Utc) });
+            Camera.take_picture(null, new GpsPoint() { Time = new DateTime(2026, 6, 1, 10, 0, 1, DateTimeKind.Utc) });
+            Assert.Equal(2, Settings.GroupPhotosList.Count);
+            Assert.Empty(Utility.cameraRoll.photoList);
+
+            Settings.gps_port = "None";
+            frmGPS gps = new frmGPS();
+            gps.Show();
+            Ui.Respond<frmAttributes>(() => Ui.Get<Button>(gps, "btnGroupByPhoto").PerformClick(), form => Ui.FillAttributes(form, "G1"));
+            gps.Close();
+
+            Assert.Empty(Settings.GroupPhotosList);
+            Assert.Equal(2, Utility.cameraRoll.photoList.Count);
+            foreach (string name in Utility.cameraRoll.photoList.Keys)
+            {
+                AttributeList values;
+                GpsPoint point;
+                Utility.getPictureAttributes(name, out values, out point);
+                Assert.Equal("G1", values.AttributeValue(UniqueIdEnum.Memo01));
+            }
+            Settings.GroupPhotos = false;
+            Assert.Empty(messages);
+        }
+    }
+}

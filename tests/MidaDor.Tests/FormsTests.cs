@@ -1,0 +1,110 @@
+using System;
+using System.Windows.Forms;
+using MidaDor;
+using MidaDor.Controls;
+using Xunit;
+
+namespace MidaDor.Tests
+{
+    public class FormsTests : TestBase
+    {
+        [Fact]
+        public void ListChosenFromTheMainScreenIsTheAttributeFormsList()
+        {
+            Settings.DefaultList = "none";
+            frmMain main = new frmMain();
+            main.Show();
+
+            Ui.Respond<frmAttributeLists>(() => Ui.Get<Button>(main, "btnLists").PerformClick(),
+                lists => Ui.Tap(Ui.Get<ListView>(lists, "listView1"), AttributeList.DefaultList));
+
+            Assert.Equal(AttributeList.DefaultList, Settings.DefaultList);
+            Settings.DefaultList = "none";
+            Settings.LoadSettings();
+            frmAttributes form = new frmAttributes() { photoAttrListName = Settings.DefaultList };
+            Assert.Equal(5, Ui.Get<ListViewOwnerDrawn>(form, "lvAttributes").Items.Count);
+            form.Dispose();
+        }
+
+        [Fact]
+        public void TextEntryChangesTheCameraFolderOnlyOnOk()
+        {
+            frmSettings page = new frmSettings(frmSettings.SettingsPages.Camera);
+            page.Show();
+            ListViewOwnerDrawn list = Ui.Get<ListViewOwnerDrawn>(page, "listView");
+
+            Ui.Respond<frmTextEntry>(() => Ui.Tap(list, "Camera Folder"), entry =>
+            {
+                Assert.Equal(folder, entry.frmValue);
+                entry.frmValue = "cancelled";
+                Ui.Click(Ui.Get<MenuItem>(entry, "menuCancel"));
+            });
+            Assert.Equal(folder, Settings.CameraFolder);
+
+            string newFolder = folder + "2";
+            Ui.Respond<frmTextEntry>(() => Ui.Tap(list, "Camera Folder"), entry =>
+            {
+                entry.frmValue = newFolder;
+                Ui.Click(Ui.Get<MenuItem>(entry, "menuOK"));
+            });
+            Assert.Equal(newFolder, Settings.CameraFolder);
+            Settings.CameraFolder = folder;
+            Settings.LoadSettings();
+            Assert.Equal(newFolder, Settings.CameraFolder);
+            Settings.CameraFolder = folder;
+        }
+
+        [Theory]
+        [InlineData("WM-HelpMain.html")]
+        [InlineData("WM-HelpCamera.html")]
+        [InlineData("WM-HelpCameraAttributes.html")]
+        [InlineData("WM-HelpCameraRoll.html")]
+        [InlineData("WM-HelpCloud.html")]
+        [InlineData("WM-HelpPhotoView.html")]
+        [InlineData("WM-HelpSettings.html")]
+        [InlineData("WM-HelpSettingsAdvanced.html")]
+        [InlineData("WM-HelpSettingsCamera.html")]
+        [InlineData("WM-HelpValues.html")]
+        public void HelpShowsThePagesText(string page)
+        {
+            frmHelp help = new frmHelp() { helpPage = page };
+            string text = Ui.Get<TextBox>(help, "tbHelp").Text;
+            Assert.True(text.Length > 40);
+            Assert.DoesNotContain("<", text);
+            help.Dispose();
+        }
+
+        [Fact]
+        public void LaserConnectShowsThePortsError()
+        {
+            frmLaserConnect connect = new frmLaserConnect();
+            connect.Show();
+            Ui.Get<Button>(connect, "btnConnect").PerformClick();
+            Assert.StartsWith("Cannot open serial port - ", Ui.Get<Label>(connect, "lblMsg").Text);
+            Assert.Equal("Not connected", Ui.Get<Label>(connect, "lblState").Text);
+            connect.Close();
+        }
+
+        [Fact]
+        public void PickedLaserReadingBecomesTheValue()
+        {
+            Settings.AltitudeFormat = Settings.AltitudeFormats.Meters;
+            MidaDor.Attribute attr = new MidaDor.Attribute() { Name = "Height", Value = "", AllowTyping = true };
+            frmValues values = new frmValues() { listName = "Trees", attrFromList = attr, attr = attr };
+            values.Show();
+            TextBox value = Ui.Get<TextBox>(values, "tbCurValue");
+
+            Settings.laserData.ParseLaserNMEA("$PTNLA,HV,12.5,M,45.0,D,10.0,D,12.7,M*00");
+            Ui.Respond<frmLaser>(() => Ui.Call(values, "UpdateLaserData", null, EventArgs.Empty),
+                laser => Ui.Tap(Ui.Get<ListView>(laser, "listView1"), "Azimuth"));
+            Assert.Equal("45.0°", value.Text);
+            Assert.Equal("45.0°", attr.Value);
+
+            Settings.laserData.ParseLaserNMEA("$PTNLA,HV,20.0,M,90.0,D,10.0,D,20.3,M*00");
+            Ui.Respond<frmLaser>(() => Ui.Call(values, "UpdateLaserData", null, EventArgs.Empty),
+                laser => Ui.Tap(Ui.Get<ListView>(laser, "listView1"), "Horiz Dist"));
+            Assert.Equal("20.0 m", value.Text);
+            values.Close();
+        }
+    }
+}

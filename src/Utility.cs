@@ -612,13 +612,13 @@ namespace MidaDor
 
             if (!e.Item.Selected)
             {
-                e.Graphics.DrawString(e.Item.Text, fontBold, fontBrush, textRectLine1);
-                e.Graphics.DrawString(e.Item.SubItems[1].Text, fontRegular, fontBrush, textRectLine2);
+                e.Graphics.DrawString(e.Item.Text, fontBold, fontBrush, textRectLine1, new StringFormat(StringFormatFlags.NoWrap));
+                e.Graphics.DrawString(e.Item.SubItems[1].Text, fontRegular, fontBrush, textRectLine2, new StringFormat(StringFormatFlags.NoWrap));
             }
             else
             {
-                e.Graphics.DrawString(e.Item.Text, fontBold, selectedFontBrush, textRectLine1);
-                e.Graphics.DrawString(e.Item.SubItems[1].Text, fontRegular, selectedFontBrush, textRectLine2);
+                e.Graphics.DrawString(e.Item.Text, fontBold, selectedFontBrush, textRectLine1, new StringFormat(StringFormatFlags.NoWrap));
+                e.Graphics.DrawString(e.Item.SubItems[1].Text, fontRegular, selectedFontBrush, textRectLine2, new StringFormat(StringFormatFlags.NoWrap));
             }
         }
 

@@ -15,6 +15,21 @@ namespace MidaDor.Tests
             Utility.cameraRoll.photoList.Add(name, new PhotoInfo(name, new GpsPoint() { Lat = lat, Lon = lon, Fix = 3, Time = DateTime.UtcNow }));
         }
 
+        /// <summary>
+        /// The map must show on the screen, also once its download has closed.
+        /// </summary>
+        private static void AssertShown(PictureBox map)
+        {
+            map.Refresh();
+            Point corner = map.PointToScreen(Point.Empty);
+            using (Bitmap screen = new Bitmap(10, 10))
+            using (Graphics graphics = Graphics.FromImage(screen))
+            {
+                graphics.CopyFromScreen(corner.X, corner.Y, 0, 0, screen.Size);
+                Assert.Equal(((Bitmap)map.Image).GetPixel(5, 5).ToArgb(), screen.GetPixel(5, 5).ToArgb());
+            }
+        }
+
         [Fact]
         public void OffsetsPutEastRightAndNorthUpOnTheMercatorMap()
         {
@@ -51,6 +66,7 @@ namespace MidaDor.Tests
 
             MapRequest request = Ui.Get<MapRequest>(roll, "mapRequest");
             Assert.Equal(Math.Max(map.Width, map.Height), map.Image.Width);
+            AssertShown(map);
             Assert.Equal(51.52, request.GPSBoundingBox.LatitudeMax);
             Assert.Equal(-0.12, request.GPSBoundingBox.LongitudeMin);
             MapProvider provider = Ui.Get<MapProvider>(roll, "mapProvider");

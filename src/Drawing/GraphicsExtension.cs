@@ -115,7 +115,7 @@ namespace MidaDor.Drawing
         /// <summary>
         /// The outline of r with each corner rounded by a quarter of an ellipse of size corner.
         /// </summary>
-        private static GraphicsPath RoundedRectanglePath(Rectangle r, Size corner)
+        internal static GraphicsPath RoundedRectanglePath(Rectangle r, Size corner)
         {
             GraphicsPath path = new GraphicsPath();
             int w = corner.Width;

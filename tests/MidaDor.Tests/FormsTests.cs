@@ -54,24 +54,18 @@ namespace MidaDor.Tests
             Settings.CameraFolder = folder;
         }
 
-        [Theory]
-        [InlineData("WM-HelpMain.html")]
-        [InlineData("WM-HelpCamera.html")]
-        [InlineData("WM-HelpCameraAttributes.html")]
-        [InlineData("WM-HelpCameraRoll.html")]
-        [InlineData("WM-HelpCloud.html")]
-        [InlineData("WM-HelpPhotoView.html")]
-        [InlineData("WM-HelpSettings.html")]
-        [InlineData("WM-HelpSettingsAdvanced.html")]
-        [InlineData("WM-HelpSettingsCamera.html")]
-        [InlineData("WM-HelpValues.html")]
-        public void HelpShowsThePagesText(string page)
+        [Fact]
+        public void EveryHelpItemShowsItsPage()
         {
-            frmHelp help = new frmHelp() { helpPage = page };
-            string text = Ui.Get<TextBox>(help, "tbHelp").Text;
-            Assert.True(text.Length > 40);
-            Assert.DoesNotContain("<", text);
-            help.Dispose();
+            foreach (string page in new[] { "WM-HelpMain.html", "WM-HelpCamera.html", "WM-HelpCameraAttributes.html", "WM-HelpCameraRoll.html",
+                "WM-HelpCloud.html", "WM-HelpPhotoView.html", "WM-HelpSettings.html", "WM-HelpSettingsAdvanced.html", "WM-HelpSettingsCamera.html", "WM-HelpValues.html" })
+            {
+                frmHelp help = new frmHelp() { helpPage = page };
+                string text = Ui.Get<TextBox>(help, "tbHelp").Text;
+                Assert.True(text.Length > 40, page);
+                Assert.DoesNotContain("<", text);
+                help.Dispose();
+            }
         }
 
         [Fact]

@@ -167,8 +167,8 @@ namespace MidaDor.Maps
                 {
                     result = httpResponse.GetResponseStream();
                     // If the stream is not a readable image, Bitmap throws and the error surfaces
-                    // as a MapProviderException. The image is copied, since one still reading the
-                    // stream can't be drawn once the stream is closed below.
+                    // as a MapProviderException. The image is copied out of the stream, since a
+                    // Bitmap still tied to it can't be drawn once the stream is closed below.
                     memImage = new Bitmap(Image.FromStream(result));
                 }
                 

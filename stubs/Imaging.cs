@@ -16,7 +16,6 @@ namespace MidaDor.Drawing
     /// </summary>
     public enum BufferDisposalFlag
     {
-        BufferDisposalFlagNone,
         BufferDisposalFlagGlobalFree
     }
 

@@ -120,7 +120,7 @@ class Handler(BaseHTTPRequestHandler):
                                     "modified": time.strftime("%a, %d %b %Y %H:%M:%S +0000", time.gmtime())})
         self.reply(404, b"Not found", "text/plain")
 
-    do_GET = do_POST = do_PUT = do_DELETE = route
+    do_GET = do_POST = do_PUT = route
 
 
 if __name__ == "__main__":

@@ -15,7 +15,6 @@ namespace MidaDor.Cloud.DropBox
     public class DropBox
     {
         private string accessToken;
-        private AccountInfo accountInfo;
 
         /// <summary>
         /// Set by a successful Login. frmSettings clears it when the cloud provider is set to None.
@@ -34,7 +33,7 @@ namespace MidaDor.Cloud.DropBox
             accessToken = (string)token["access_token"];
 
             json = Send(Method.GET, "/1/account/info", Authorization(), null, null);
-            accountInfo = new JsonDeserializer().Deserialize<AccountInfo>(json);
+            new JsonDeserializer().Deserialize<AccountInfo>(json);
             LoggedIn = true;
         }
 

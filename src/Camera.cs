@@ -23,6 +23,7 @@ namespace MidaDor
 
             // Work on a copy so setting the time below leaves the caller's point unchanged.
             GpsPoint point = new GpsPoint(gpsPoint);
+            point.Lock = Settings.GPSLocked;
 
 
             if (!Directory.Exists(Settings.CameraFolder))

@@ -107,10 +107,11 @@ namespace MidaDor
 		Settings.laserData.updateForm = this;
 
 		// Fresh points and a zero count here mean every visit to this screen starts with no
-		// position and no running average.
+		// position, no lock and no running average.
 		Utility.CurPoint = new GpsPoint();
 		Utility.AvgPoint = new GpsPoint();
 		Settings.GPSAveraged = false;
+		Settings.GPSLocked = false;
 		Settings.GPSAveragePoints = 0;
 		startGPS();
 		UpdateLaserData(null, null);
@@ -561,7 +562,6 @@ namespace MidaDor
 
 
 					Utility.cameraRoll.photoList[System.IO.Path.GetFileName(fullFilename)] = pi;
-					Utility.loadAllThumbnailsInBackground();
 				}
 			}
 			catch (Exception e)

@@ -17,11 +17,10 @@ namespace MidaDor.Tests
 
         private frmGPS StartGps(params string[] nmea)
         {
-            string file = Path.Combine(folder, "gps.nmea");
+            string file = Path.Combine(folder, Path.GetRandomFileName());
             File.WriteAllLines(file, nmea);
             Environment.SetEnvironmentVariable("MIDADOR_NMEA", file);
             Settings.gps_port = "Internal";
-            Settings.GPSLocked = false;
             frmGPS gps = new frmGPS();
             gps.Show();
             return gps;
@@ -62,7 +61,11 @@ namespace MidaDor.Tests
             Application.DoEvents();
             Assert.Equal(12, Utility.CurPoint.Lat);
             gps.Close();
-            Settings.GPSLocked = false;
+
+            // The lock ends with the screen: opened again, it takes the next fix.
+            gps = StartGps(Rmc("1400.0000"));
+            Ui.WaitFor(() => Utility.CurPoint.Lat == 14, 5);
+            gps.Close();
         }
 
         [Fact]
@@ -74,7 +77,9 @@ namespace MidaDor.Tests
             Settings.DefaultList = AttributeList.DefaultList;
             GpsPoint fix = new GpsPoint() { Lat = 37.5, Lon = -84.25, Fix = 3, Time = new DateTime(2026, 6, 1, 10, 20, 30, DateTimeKind.Utc) };
 
+            Settings.GPSLocked = true;
             Ui.Respond<frmAttributes>(() => Camera.take_picture(null, fix), form => Ui.FillAttributes(form, "A7"));
+            Settings.GPSLocked = false;
 
             string name = "Survey A7 " + fix.Time.ToLocalTime().ToString("yyyy-MM-dd HH_mm_ss") + ".jpg";
             Assert.True(File.Exists(Path.Combine(folder, name)));
@@ -85,6 +90,7 @@ namespace MidaDor.Tests
             Assert.Equal("A7", values.AttributeValue(UniqueIdEnum.Memo01));
             Assert.Equal("Fence", values.AttributeValue(UniqueIdEnum.Memo02));
             Assert.Equal(37.5, point.Lat);
+            Assert.True(point.Lock);
             Settings.FilenameAttribute = UniqueIdEnum.None;
         }
 
@@ -109,10 +115,13 @@ namespace MidaDor.Tests
         {
             Settings.GroupPhotos = true;
             Settings.GroupPhotosList.Clear();
-            Settings.FilenameAttribute = UniqueIdEnum.None;
-            Camera.take_picture(null, new GpsPoint() { Time = new DateTime(2026, 6, 1, 10, 0, 0, DateTimeKind.Utc) });
-            Camera.take_picture(null, new GpsPoint() { Time = new DateTime(2026, 6, 1, 10, 0, 1, DateTimeKind.Utc) });
-            Assert.Equal(2, Settings.GroupPhotosList.Count);
+            Settings.FilenamePrefix = "Survey";
+            Settings.FilenameAttribute = UniqueIdEnum.Memo01;
+            for (int i = 0; i < 3; i++)
+            {
+                Camera.take_picture(null, new GpsPoint() { Lat = 40 + i, Time = new DateTime(2026, 6, 1, 10, 0, i, DateTimeKind.Utc) });
+            }
+            Assert.Equal(3, Settings.GroupPhotosList.Count);
             Assert.Empty(Utility.cameraRoll.photoList);
 
             Settings.gps_port = "None";
@@ -120,17 +129,24 @@ namespace MidaDor.Tests
             gps.Show();
             Ui.Respond<frmAttributes>(() => Ui.Get<Button>(gps, "btnGroupByPhoto").PerformClick(), form => Ui.FillAttributes(form, "G1"));
             gps.Close();
+            Ui.WaitFor(() => Utility.cameraRoll.photoList.Values.All(p => p.thumbNail != null), 10);
 
             Assert.Empty(Settings.GroupPhotosList);
-            Assert.Equal(2, Utility.cameraRoll.photoList.Count);
-            foreach (string name in Utility.cameraRoll.photoList.Keys)
+            Assert.Equal(3, Utility.cameraRoll.photoList.Count);
+            string csv = File.ReadAllText(Path.Combine(Settings.AppDataPath, "CameraRoll.csv"));
+            for (int i = 0; i < 3; i++)
             {
+                string name = "Survey G1 " + new DateTime(2026, 6, 1, 10, 0, i, DateTimeKind.Utc).ToLocalTime().ToString("yyyy-MM-dd HH_mm_ss") + ".jpg";
                 AttributeList values;
                 GpsPoint point;
                 Utility.getPictureAttributes(name, out values, out point);
                 Assert.Equal("G1", values.AttributeValue(UniqueIdEnum.Memo01));
+                Assert.Equal(40 + i, point.Lat);
+                Assert.False(point.Lock);
+                Assert.Contains(name, csv);
             }
             Settings.GroupPhotos = false;
+            Settings.FilenameAttribute = UniqueIdEnum.None;
             Assert.Empty(messages);
         }
     }

@@ -89,7 +89,7 @@ namespace MidaDor
 		{
 			foreach (ListViewItem item in lvAttributes.Items)
 			{
-				item.SubItems[1].Text = photoAttrList.AttrList[item.Index].Value + "                                                                                .";
+				item.SubItems[1].Text = photoAttrList.AttrList.OrderBy(attr => attr.DisplayOrder).ElementAt(item.Index).Value + "                                                                                .";
 			}
 			lvAttributes.Invalidate();
 		}
@@ -104,7 +104,7 @@ namespace MidaDor
 
 			if (lvAttributes.SelectedIndices == null || lvAttributes.SelectedIndices.Count == 0) return;
 
-			Attribute attributeFromList = photoAttrList.AttrList[lvAttributes.SelectedIndices[0]];
+			Attribute attributeFromList = photoAttrList.AttrList.OrderBy(attr => attr.DisplayOrder).ElementAt(lvAttributes.SelectedIndices[0]);
 
 			frmValues myValuesForm = new frmValues() { listName = _photoAttrListName, attrFromList = attributeFromList, attr = attributeFromList };
 

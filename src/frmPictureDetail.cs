@@ -85,8 +85,8 @@ namespace MidaDor
             // point leaves them null and the "None" and "--" branches below are taken.
             Utility.getPictureAttributes(_photoFilename, out attrList, out gpsPoint);
 
-            // fullList is a fresh copy of the named form; openValueEntry indexes it by the same
-            // position as attrList, so both lists must keep the same attribute order.
+            // fullList is a fresh copy of the named form; openValueEntry takes from it the
+            // attribute at the same display position as the row's.
             fullList = attrList == null ? null : new AttributeList(attrList.AttrListName);
 
             lblListName.Text = attrList == null ? "Form: <None>" : "Form : " + attrList.AttrListName;
@@ -116,9 +116,8 @@ namespace MidaDor
             lvAttributes.Items.Clear();
             if (attrList != null)
             {
-                // Rows are added in DisplayOrder, while updateValues and openValueEntry index
-                // attrList.AttrList by row position; the two agree only if the stored list is
-                // already in DisplayOrder.
+                // Rows are added in DisplayOrder; updateValues and openValueEntry find each row's
+                // attribute by its position in that order.
                 foreach (Attribute fa in attrList.AttrList.OrderBy(attribute => attribute.DisplayOrder))
                 {
                     ListViewItem lvi = new ListViewItem(fa.Name);
@@ -224,9 +223,7 @@ namespace MidaDor
         {
             foreach (ListViewItem lvi in lvAttributes.Items)
             {
-                // Row index maps to attrList position, so this relies on rows having been added in
-                // list order.
-                lvi.SubItems[1].Text = attrList.AttrList[lvi.Index].Value + "                                                                                .";
+                lvi.SubItems[1].Text = attrList.AttrList.OrderBy(attribute => attribute.DisplayOrder).ElementAt(lvi.Index).Value + "                                                                                .";
             }
 
             lvAttributes.Invalidate();
@@ -241,11 +238,11 @@ namespace MidaDor
                 return;
             }
 
-            Attribute attrRef = attrList.AttrList[lvAttributes.SelectedIndices[0]];
+            Attribute attrRef = attrList.AttrList.OrderBy(attribute => attribute.DisplayOrder).ElementAt(lvAttributes.SelectedIndices[0]);
             frmValues f = new frmValues()
             {
                 listName = attrList.AttrListName,
-                attrFromList = fullList.AttrList[lvAttributes.SelectedIndices[0]],
+                attrFromList = fullList.AttrList.OrderBy(attribute => attribute.DisplayOrder).ElementAt(lvAttributes.SelectedIndices[0]),
                 attr = attrRef
             };
 

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using MidaDor;
 using MidaDor.Controls;
@@ -24,6 +26,66 @@ namespace MidaDor.Tests
             frmAttributes form = new frmAttributes() { photoAttrListName = Settings.DefaultList };
             Assert.Equal(5, Ui.Get<ListViewOwnerDrawn>(form, "lvAttributes").Items.Count);
             form.Dispose();
+        }
+
+        private static string Pick(string name, string id, int index, string required, string defaultValue, params string[] choices)
+        {
+            return "<AttributeListPick><ListPickName>" + name + "</ListPickName><ListPickDefaultValue>" + defaultValue + "</ListPickDefaultValue><ListPickUniqueID>" + id
+                + "</ListPickUniqueID><ListPickRequired>" + required + "</ListPickRequired><ListPickUserInput>True</ListPickUserInput><ListPickDisplayIndex>" + index + "</ListPickDisplayIndex>"
+                + string.Concat(choices.Select((c, i) => "<ListPickItem><ItemName>" + c + "</ItemName><ItemDisplayIndex>" + i + "</ItemDisplayIndex></ListPickItem>")) + "</AttributeListPick>";
+        }
+
+        [Fact]
+        public void EachRowShowsAndEditsItsOwnAttributeWhenFileOrderDiffersFromDisplayOrder()
+        {
+            string list = Path.Combine(Utility.getListsDir(), "Tree Survey.gseal");
+            File.WriteAllText(list, "<?xml version=\"1.0\"?><AttributeListPickCollection><AttributeListProperties><Locked>False</Locked><Name>Tree Survey</Name></AttributeListProperties>"
+                + Pick("Notes", "Comment", 4, "False", "") + Pick("Plot No", "Memo01", 0, "True", "") + Pick("Species", "Memo02", 1, "True", "", "Pine", "Oak", "Birch")
+                + Pick("Height", "Memo03", 2, "False", "") + Pick("Health", "Memo04", 3, "False", "Healthy", "Healthy", "Damaged", "Dead") + "</AttributeListPickCollection>");
+            Settings.DefaultList = "Tree Survey";
+            Settings.GroupPhotos = false;
+            Settings.FilenameAttribute = UniqueIdEnum.None;
+            try
+            {
+                Ui.Respond<frmAttributes>(() => Camera.take_picture(null, new GpsPoint()), form =>
+                {
+                    ListViewOwnerDrawn rows = Ui.Get<ListViewOwnerDrawn>(form, "lvAttributes");
+                    Assert.StartsWith("Healthy", rows.Items.Cast<ListViewItem>().Single(r => r.Text.StartsWith("Health ")).SubItems[1].Text);
+                    Ui.Respond<frmValues>(() => Ui.Tap(rows, "Plot No"), values =>
+                    {
+                        Assert.Equal("Plot No", values.Text);
+                        Ui.Get<TextBox>(values, "tbCurValue").Text = "P-17";
+                        Ui.Click(Ui.Get<MenuItem>(values, "menuOK"));
+                    });
+                    Ui.Respond<frmValues>(() => Ui.Tap(rows, "Species"), values => Ui.Tap(Ui.Get<ListView>(values, "listView1"), "Birch"));
+                    Ui.Click(Ui.Get<MenuItem>(form, "menuOK"));
+                });
+                string name = Utility.cameraRoll.photoList.Keys.Single();
+                AttributeList stored;
+                GpsPoint point;
+                Utility.getPictureAttributes(name, out stored, out point);
+                Assert.Equal("P-17", stored.AttributeValue(UniqueIdEnum.Memo01));
+                Assert.Equal("Birch", stored.AttributeValue(UniqueIdEnum.Memo02));
+                Assert.Equal("Healthy", stored.AttributeValue(UniqueIdEnum.Memo04));
+
+                frmPictureDetail detail = new frmPictureDetail() { PhotoFilename = name };
+                detail.Show();
+                Ui.Respond<frmValues>(() => Ui.Tap(Ui.Get<ListViewOwnerDrawn>(detail, "lvAttributes"), "Height"), values =>
+                {
+                    Assert.Equal("Height", values.Text);
+                    Ui.Get<TextBox>(values, "tbCurValue").Text = "12";
+                    Ui.Click(Ui.Get<MenuItem>(values, "menuOK"));
+                });
+                detail.Close();
+                Utility.getPictureAttributes(name, out stored, out point);
+                Assert.Equal("12", stored.AttributeValue(UniqueIdEnum.Memo03));
+                Assert.Equal("P-17", stored.AttributeValue(UniqueIdEnum.Memo01));
+            }
+            finally
+            {
+                File.Delete(list);
+                Settings.DefaultList = AttributeList.DefaultList;
+            }
         }
 
         [Fact]

@@ -14,6 +14,20 @@ namespace MidaDor
             InitializeComponent();
         }
 
+        /// <summary>
+        /// An update found by the check at start is told once, then again a day later.
+        /// </summary>
+        private void frmMain_Load(object sender, EventArgs e)
+        {
+            if (Settings.Update_Available && Settings.Update_RemindTime <= DateTime.Now)
+            {
+                MessageBox.Show(String.Format("MidaDor+ {0}.{1}.{2} is available.\n\n{3}\n\n{4}", Settings.Update_Major, Settings.Update_Minor, Settings.Update_Build, Settings.Update_Notes, Settings.Update_Link),
+                    "Update", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+                Settings.Update_RemindTime = DateTime.Now.AddDays(1);
+                Settings.SaveSettings();
+            }
+        }
+
         private void btnCamera_Click(object sender, EventArgs e)
         {
             new frmGPS().ShowDialog();
@@ -162,6 +176,7 @@ namespace MidaDor
             this.Menu = this.mainMenu1;
             this.Name = "frmMain";
             this.Text = "MidaDor+";
+            this.Load += new System.EventHandler(this.frmMain_Load);
             this.ResumeLayout(false);
         }
 

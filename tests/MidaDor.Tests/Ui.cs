@@ -14,12 +14,14 @@ namespace MidaDor.Tests
 {
     /// <summary>
     /// Each test gets an empty camera folder and an empty camera roll. Message boxes are closed as
-    /// they appear and their captions kept in messages; a test that expects none gets none.
+    /// they appear, their captions kept in messages and their texts in messageTexts; a test that
+    /// expects none gets none.
     /// </summary>
     public abstract class TestBase : IDisposable
     {
         protected readonly string folder = Path.Combine(Path.GetTempPath(), "midador-" + Guid.NewGuid().ToString("N"));
         protected readonly List<string> messages = new List<string>();
+        protected readonly List<string> messageTexts = new List<string>();
         private readonly Timer messageBoxes = new Timer() { Interval = 100 };
 
         protected TestBase()
@@ -32,6 +34,7 @@ namespace MidaDor.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && Ui.IsMessageBox(f)).ToList())
                 {
                     messages.Add(box.Text);
+                    messageTexts.Add(Ui.Get<string>(box, "msgbox_text"));
                     box.Close();
                 }
             };

@@ -76,7 +76,7 @@ namespace MidaDor
 
 			System.Net.ServicePointManager.CertificatePolicy = new TrustAllCertificatePolicy();
 
-			string myURL = "http://www.ValleZo.com/getupdates.php?version=MidaDor%20App&platform=Windows%20Mobile%206.x";
+			string myURL = "https://www.ValleZo.com/getupdates.php?version=MidaDor%20App&platform=Windows%20Mobile%206.x";
 
 			try
 			{
@@ -117,7 +117,7 @@ namespace MidaDor
 				{
 					foreach (string error in returnValues.Errors)
 					{
-						if (notes == string.Empty) notes += "\n";
+						if (notes != string.Empty) notes += "\n";
 						notes += error;
 					}
 				}

@@ -4,8 +4,10 @@
 The program reaches it as its HTTP proxy (http_proxy=http://127.0.0.1:8642), so requests for the
 code's own addresses arrive in absolute form, and directly as the Dropbox address
 (Settings.Cloud_DropBoxAddress = http://127.0.0.1:8642). It answers:
-  - the update server (www.ValleZo.com/getupdates.php) with the version in updates.json beside
-    this script;
+  - the update server (https www.ValleZo.com/getupdates.php, so CONNECT, then TLS with the
+    certificate in $MIDADOR_STUB_TLS, default tls/ beside this script, made with openssl at the
+    first start; Mono must trust it: cert-sync tls/cert.pem) with the version in updates.json
+    beside this script;
   - the licence server (https store.ValleZo.com, so CONNECT) with 403: it always refuses;
   - the static map service (maps.googleapis.com/maps/api/staticmap) with a plain PNG of the asked
     size (size=HEIGHTxWIDTH), its colour set by maptype;
@@ -16,7 +18,9 @@ Anything else gets 404. One line per request is printed to stdout.
 import json
 import os
 import secrets
+import ssl
 import struct
+import subprocess
 import time
 import zlib
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -27,6 +31,7 @@ PORT = int(os.environ.get("MIDADOR_STUB_PORT", "8642"))
 STORE = os.path.abspath(os.environ.get("MIDADOR_STUB_DIR", os.path.join(HERE, "dropbox")))
 MAP_COLOURS = {"roads": (236, 232, 224), "satellite": (40, 80, 40),
                "hybrid": (70, 90, 60), "terrain": (200, 190, 150)}
+TLS = os.path.abspath(os.environ.get("MIDADOR_STUB_TLS", os.path.join(HERE, "tls")))
 TOKENS = set()
 
 
@@ -75,14 +80,21 @@ class Handler(BaseHTTPRequestHandler):
         return False
 
     def do_CONNECT(self):
-        self.close_connection = True
-        self.reply(403, b"", "text/plain")
+        if self.path.lower() != "www.vallezo.com:443":
+            self.close_connection = True
+            return self.reply(403, b"", "text/plain")
+        self.send_response(200, "Connection established")
+        self.end_headers()
+        self.connection = CONTEXT.wrap_socket(self.connection, server_side=True)
+        self.rfile = self.connection.makefile("rb")
+        self.wfile = self.connection.makefile("wb")
 
     def route(self):
         url = urlsplit(self.path)
         host = (url.hostname or self.headers.get("Host", "").split(":")[0]).lower()
         query = parse_qs(url.query)
-        if self.command == "GET" and host == "www.vallezo.com" and url.path == "/getupdates.php":
+        if self.command == "GET" and host == "www.vallezo.com" and url.path == "/getupdates.php" \
+                and isinstance(self.connection, ssl.SSLSocket):
             with open(os.path.join(HERE, "updates.json"), "rb") as f:
                 return self.reply(200, f.read())
         if self.command == "GET" and host == "maps.googleapis.com" and url.path == "/maps/api/staticmap":
@@ -125,5 +137,14 @@ class Handler(BaseHTTPRequestHandler):
 
 if __name__ == "__main__":
     os.makedirs(STORE, exist_ok=True)
+    if not os.path.exists(os.path.join(TLS, "cert.pem")):
+        os.makedirs(TLS, exist_ok=True)
+        subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
+                        "-subj", "/CN=www.ValleZo.com", "-addext", "subjectAltName=DNS:www.ValleZo.com",
+                        "-keyout", os.path.join(TLS, "key.pem"), "-out", os.path.join(TLS, "cert.pem")],
+                       check=True, capture_output=True)
+    CONTEXT = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+    CONTEXT.load_cert_chain(os.path.join(TLS, "cert.pem"), os.path.join(TLS, "key.pem"))
+    server = ThreadingHTTPServer(("127.0.0.1", PORT), Handler)
     print("stub server on 127.0.0.1:%d, Dropbox folder %s" % (PORT, STORE), flush=True)
-    ThreadingHTTPServer(("127.0.0.1", PORT), Handler).serve_forever()
+    server.serve_forever()

@@ -238,7 +238,9 @@ namespace MidaDor.Maps
             // thread, can overwrite it with Done or Canceled.
             this.m_Status = AsyncStatus.Working;
 
-            m_httpRequest.BeginGetResponse(m_AsyncCallback, this);
+            IAsyncResult asyncResult = m_httpRequest.BeginGetResponse(m_AsyncCallback, this);
+            // BeginGetResponse ignores Timeout, so the timeout is kept by a wait on the request.
+            ThreadPool.RegisterWaitForSingleObject(asyncResult.AsyncWaitHandle, new WaitOrTimerCallback(TimeoutCallback), this, m_httpRequest.Timeout, true);
         }
 
         /// <summary>
@@ -296,7 +298,7 @@ namespace MidaDor.Maps
 
                 try
                 {
-                    response = thisObject.m_httpRequest.GetResponse();
+                    response = thisObject.m_httpRequest.EndGetResponse(ar);
                 }
                 catch (WebException webEx)
                 {
@@ -328,7 +330,9 @@ namespace MidaDor.Maps
                     // Decoding the image is kept apart from getting the response, so a bad or
                     // non-image body is reported with its own message.
                     result = response.GetResponseStream();
-                    memImage = new Bitmap(result);
+                    // The image is copied, since a Bitmap still tied to the stream can't be drawn
+                    // once the response is closed below.
+                    memImage = new Bitmap(Image.FromStream(result));
                   
                 }
                 catch (Exception ex)
@@ -338,9 +342,7 @@ namespace MidaDor.Maps
                     RetrieverDoneArgs doneArgs =
                         new RetrieverDoneArgs(RetrieverDoneArgs.CompletionReason.Error, thisObject.m_MapRequest, thisObject.m_MapProvider, mapRequestResult);
                     doneArgs.Message = ex.Message;
-                    // Unlike the branch above, this raises the event without checking for null, so
-                    // a subscriber that leaves during the request makes it throw.
-                    thisObject.RetrieverDoneEvent(thisObject, doneArgs);
+                    thisObject.RetrieverDoneEvent?.Invoke(thisObject, doneArgs);
                     return;
 
                 }
@@ -359,7 +361,7 @@ namespace MidaDor.Maps
                 RetrieverDoneArgs args = new RetrieverDoneArgs(RetrieverDoneArgs.CompletionReason.Completed,
                     thisObject.m_MapRequest, thisObject.m_MapProvider, mapRequestResult);
 
-                thisObject.RetrieverDoneEvent(thisObject, args);
+                thisObject.RetrieverDoneEvent?.Invoke(thisObject, args);
             }
 
 

@@ -114,9 +114,12 @@ namespace MidaDor.Maps
 
             if (GoogleZoomLevel > 19)
             {
-                // Only the upper bound is clamped; a large box or low generic level can give a
-                // level below 2.
                 GoogleZoomLevel = 19;
+            }
+            else if (GoogleZoomLevel < 0)
+            {
+                // A large box or low generic level can ask for less than the whole world.
+                GoogleZoomLevel = 0;
             }
 
             return GoogleZoomLevel;

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using MidaDor;
 using MidaDor.Maps;
@@ -49,6 +51,52 @@ namespace MidaDor.Tests
             // at latitude 60 a degree of latitude is twice as long on the map as one of longitude
             provider.GetXYOffset(request, new GPSLocation("Photo", 60.001, 10, 0, 0), out x, out y);
             Assert.InRange(y, 745, 748);
+        }
+
+        [Fact]
+        public void OverviewOfTheWholeWorldAsksForZoomZero()
+        {
+            MapProvider provider = Utility.mapManager.CreateMapProvider("GoogleRoads");
+            MapRequest request = new MapRequest(new GPSBoundingBox(60, 179, -60, -179), "AF") { ZoomLevel = 5, Width = 100, Height = 100 };
+
+            Assert.Contains("&zoom=0&", provider.RequestURL(request));
+        }
+
+        /// <summary>
+        /// A server that never answers is reported once its 30 seconds are up.
+        /// </summary>
+        [Fact]
+        public void AsynchronousMapArrivesThroughTheEventAndShowsOrTimesOut()
+        {
+            MapProvider provider = Utility.mapManager.CreateMapProvider("GoogleSatellite");
+            MapRequest request = new MapRequest(new GPSLocation("Photo", 51.5, -0.1, 0, 0), "AF") { ZoomLevel = 9, Width = 64, Height = 64 };
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+            AsyncHttpWebMapRequester unanswered = new AsyncHttpWebMapRequester();
+            AsyncHttpWebMapRequester.RetrieverDoneArgs failed = null;
+            unanswered.RetrieverDoneEvent += (sender, e) => failed = e;
+            unanswered.GetMapAsynchronously(request, provider);
+            WebRequest.DefaultWebProxy = proxy;
+            AsyncHttpWebMapRequester requester = new AsyncHttpWebMapRequester();
+            AsyncHttpWebMapRequester.RetrieverDoneArgs done = null;
+            requester.RetrieverDoneEvent += (sender, e) => done = e;
+
+            requester.GetMapAsynchronously(request, provider);
+
+            Ui.WaitFor(() => done != null, 10);
+            Assert.Equal(AsyncHttpWebMapRequester.RetrieverDoneArgs.CompletionReason.Completed, done.Reason);
+            Form form = new Form();
+            PictureBox map = new PictureBox() { Image = done.MapRequestResult.MapImage, Size = new Size(64, 64) };
+            form.Controls.Add(map);
+            form.Show();
+            AssertShown(map);
+            Assert.Equal(Color.FromArgb(40, 80, 40).ToArgb(), ((Bitmap)map.Image).GetPixel(5, 5).ToArgb());
+
+            Ui.WaitFor(() => failed != null, 40);
+            Assert.Equal(AsyncHttpWebMapRequester.RetrieverDoneArgs.CompletionReason.Error, failed.Reason);
+            silent.Stop();
         }
 
         [Fact]

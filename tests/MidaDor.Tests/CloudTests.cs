@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using MidaDor;
+using MidaDor.Cloud.DropBox.Models;
 using MidaDor.Controls;
 using Xunit;
 
@@ -71,6 +72,16 @@ namespace MidaDor.Tests
             Assert.True(Settings.Update_Available);
             Settings.Cloud_AutoSend = false;
             Settings.Cloud_SubFolder = UniqueIdEnum.None;
+        }
+
+        [Fact]
+        public void DropboxFileThatCannotBeMovedIntoPlaceThrows()
+        {
+            string fetched = Path.Combine(folder, "fetched.jpg");
+            File.WriteAllText(fetched, "x");
+            DropboxFile file = new DropboxFile() { LocalFileInfo = new FileInfo(fetched) };
+
+            Assert.ThrowsAny<IOException>(() => file.SaveFile(Path.Combine(folder, "missing", "a.jpg")));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace MidaDor.Cloud.DropBox.Models
 		
 		/// <summary>
 		/// Any existing file at savePath is removed first, since MoveTo fails when the destination
-		/// exists; failures are silently ignored.
+		/// exists; a failed move is thrown to the caller.
 		/// </summary>
 		public void SaveFile(string savePath)
 		{
@@ -24,8 +24,7 @@ namespace MidaDor.Cloud.DropBox.Models
 				try { f.Delete(); }
 				catch { }
 			}
-			try { LocalFileInfo.MoveTo(savePath); }
-			catch {  }
+			LocalFileInfo.MoveTo(savePath);
 		}
 		
 		public void Dispose()

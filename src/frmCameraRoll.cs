@@ -28,8 +28,8 @@ namespace MidaDor
 
             public int Compare(PhotoInfo photoInfo1, PhotoInfo photoInfo2)
             {
-                DateTime time1 = photoInfo1.gpsPoint.Time;
-                DateTime time2 = photoInfo2.gpsPoint.Time;
+                DateTime time1 = photoInfo1.gpsPoint == null ? DateTime.MinValue : photoInfo1.gpsPoint.Time;
+                DateTime time2 = photoInfo2.gpsPoint == null ? DateTime.MinValue : photoInfo2.gpsPoint.Time;
                 return time1.CompareTo(time2);
             }
 
@@ -272,20 +272,17 @@ namespace MidaDor
                 clearCameraRoll();
                 // The bounds start inverted so the first valid photo replaces all four values. For
                 // example, a single photo at 51.5, -0.1 gives min lat 51.5, max lat 51.5, min lon
-                // -0.1 and max lon -0.1. If no photo qualifies, the box is built from these
-                // starting values unchanged.
+                // -0.1 and max lon -0.1. If no photo qualifies, there is no box.
                 double lat1 = 90;
                 double lon1 = 180;
                 double lat2 = -90;
                 double lon2 = -180;
 
-                // Newest first. The sort key reads gpsPoint.Time before the null check further
-                // down, so a photo with a null gpsPoint throws here. The empty catch then leaves
-                // the list partly filled and bbox unchanged.
-                foreach (KeyValuePair<string, PhotoInfo> photoOp in Utility.cameraRoll.photoList.OrderByDescending(kp => kp.Value.gpsPoint.Time))
+                // Newest first; a photo with no GPS point sorts last and shows "--" for its time.
+                foreach (KeyValuePair<string, PhotoInfo> photoOp in Utility.cameraRoll.photoList.OrderByDescending(kp => kp.Value.gpsPoint == null ? DateTime.MinValue : kp.Value.gpsPoint.Time))
                 {
                     ListViewItem listViewItem = new ListViewItem(photoOp.Key);
-                    ListViewItem.ListViewSubItem subItem = new ListViewItem.ListViewSubItem() { Text = photoOp.Value.gpsPoint.Time.ToLocalTime().ToShortDateString() + " " + photoOp.Value.gpsPoint.Time.ToLocalTime().ToLongTimeString() };
+                    ListViewItem.ListViewSubItem subItem = new ListViewItem.ListViewSubItem() { Text = photoOp.Value.gpsPoint == null ? "--" : photoOp.Value.gpsPoint.Time.ToLocalTime().ToShortDateString() + " " + photoOp.Value.gpsPoint.Time.ToLocalTime().ToLongTimeString() };
                     listViewItem.SubItems.Add(subItem);
                     listViewItem.Tag = photoOp.Value;
                     listView.Items.Add(listViewItem);
@@ -304,11 +301,12 @@ namespace MidaDor
                     }
                 }
                 // The box is built with the maxima first and the minima second. This order must
-                // match what GPSBoundingBox expects.
-                bbox = new GPSBoundingBox(lat2, lon2, lat1, lon1);
+                // match what GPSBoundingBox expects. Without one, loadMapThread requests no map.
+                bbox = lat1 <= lat2 ? new GPSBoundingBox(lat2, lon2, lat1, lon1) : null;
             }
             catch (Exception)
             {
+                MessageBox.Show("Could not list all photos.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
             }
         }
 
@@ -431,7 +429,11 @@ namespace MidaDor
 
         private void updateMap(object o, EventArgs e)
         {
+            // The map it replaces is disposed, so changing the map type does not pile up bitmaps.
+            Image oldMap = pbMap.Image;
             pbMap.Image = mapImage;
+            if (oldMap != null && oldMap != mapImage)
+                oldMap.Dispose();
         }
 
         void loadMap()
@@ -458,8 +460,8 @@ namespace MidaDor
         {
             try
             {
-                // bbox is set only by PopulateList. Before the list has loaded, no map is
-                // requested.
+                // bbox is set only by PopulateList. Before the list has loaded, or when no photo
+                // has a fix, no map is requested.
                 if (bbox == null)
                     return;
 

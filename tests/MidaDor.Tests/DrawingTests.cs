@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using MidaDor;
 using MidaDor.Controls;
@@ -41,6 +42,19 @@ namespace MidaDor.Tests
             Utility.cameraRoll.photoList["a.jpg"].thumbNail.GetImageInfo(out thumbnail);
             Assert.Equal(28u, thumbnail.Width);
             Assert.Equal(14u, thumbnail.Height);
+            roll.Close();
+        }
+
+        [Fact]
+        public void CameraRollListsAPhotoWithoutAGpsPoint()
+        {
+            Utility.cameraRoll.photoList.Add("a.jpg", new PhotoInfo("a.jpg", new GpsPoint() { Time = DateTime.UtcNow }));
+            Utility.cameraRoll.photoList.Add("b.jpg", new PhotoInfo("b.jpg", null));
+            frmCameraRoll roll = new frmCameraRoll();
+            roll.Show();
+            ListViewOwnerDrawn list = Ui.Get<ListViewOwnerDrawn>(roll, "listView");
+            Assert.Equal(new[] { "a.jpg", "b.jpg" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Assert.Equal("--", list.Items[1].SubItems[1].Text);
             roll.Close();
         }
 

@@ -595,6 +595,7 @@ namespace MidaDor
 				if (gps != null) {
 					gps.DeviceStateChanged -= gps_DeviceStateChanged;
 					gps.LocationChanged -=  gps_LocationChanged;
+					gps.Close();
 				}
 				if (serialGPS != null) {
 					serialGPS.DataReceived -= serialGPS_DataReceived;
@@ -635,7 +636,7 @@ namespace MidaDor
 
 		/// <summary>
 		/// Handlers are detached so GPS and laser events no longer call into this form once it
-		/// closes.
+		/// closes, and the internal GPS is closed.
 		/// </summary>
 		private void frmSerial_Closing(object sender, CancelEventArgs e)
 		{

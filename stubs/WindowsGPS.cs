@@ -1,8 +1,8 @@
 // Stand-in for the binding to the Windows Mobile GPS Intermediate Driver (the "Internal" GPS).
 // There is no GPS device here: Open reads NMEA sentences from the file that the environment
 // variable MIDADOR_NMEA names, on a background thread, feeds them through GpsPoint.ParseNMEA and
-// raises LocationChanged after each $GPRMC sentence, about one a second. Without MIDADOR_NMEA,
-// Open throws.
+// raises LocationChanged after each $GPRMC sentence, about one a second, until Close. Without
+// MIDADOR_NMEA, Open throws.
 
 using System;
 using System.IO;
@@ -49,8 +49,16 @@ namespace MidaDor.Location
         }
 
         /// <summary>
+        /// Closes the device: the reader stops, and closes the file, before its next line.
+        /// </summary>
+        public void Close()
+        {
+            Opened = false;
+        }
+
+        /// <summary>
         /// Reports the device as on, then parses every line into one GpsPoint and reports the
-        /// position after each $GPRMC. The thread ends at the end of the file.
+        /// position after each $GPRMC. The thread ends at the end of the file or after Close.
         /// </summary>
         private void ReadNMEA()
         {
@@ -64,7 +72,7 @@ namespace MidaDor.Location
             using (reader)
             {
                 string line;
-                while ((line = reader.ReadLine()) != null)
+                while (Opened && (line = reader.ReadLine()) != null)
                 {
                     point.ParseNMEA(line);
                     if (!line.StartsWith("$GPRMC"))

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using MidaDor;
 using MidaDor.Controls;
+using MidaDor.Location;
 using Xunit;
 
 namespace MidaDor.Tests
@@ -41,6 +42,7 @@ namespace MidaDor.Tests
             Assert.Equal("3d diff - sats : 6/10", Ui.Get<Label>(gps, "lblSats").Text);
             Assert.Equal(new DateTime(2007, 9, 14, 6, 50, 36, 453, DateTimeKind.Utc), Utility.CurPoint.Time);
             gps.Close();
+            Assert.False(Ui.Get<WindowsGPS>(gps, "gps").Opened);
         }
 
         [Fact]

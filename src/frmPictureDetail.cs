@@ -20,6 +20,10 @@ namespace MidaDor
         private int _photoNum;
         private MidaDor.Drawing.IImage _thumbPhoto;
         private MidaDor.Drawing.IImage _imagePhoto;
+        // The loader thread, the paint handlers and Closed take photoLock around the two images;
+        // closed tells a load still running that the form has closed.
+        private readonly object photoLock = new object();
+        private bool closed;
 
         private bool showMap = false;
 
@@ -67,13 +71,13 @@ namespace MidaDor
             set
             {
                 _photoFilename = value;
-                // The picture is loaded before the column is added, and this setter adds one more
-                // full-width column on every assignment, including the reassignment made after a
-                // form change.
+                // The picture is loaded before the column is added; the reassignment made after a
+                // form change keeps the one full-width column.
                 SwitchPicture();
 
                 lvGPSdata.ShowBorder(false);
-                lvAttributes.Columns.Add(new System.Windows.Forms.ColumnHeader() { Text = "ColumnHeader", Width = lvAttributes.Width - 5 });                
+                if (lvAttributes.Columns.Count == 0)
+                    lvAttributes.Columns.Add(new System.Windows.Forms.ColumnHeader() { Text = "ColumnHeader", Width = lvAttributes.Width - 5 });
             }
         }
 
@@ -152,19 +156,9 @@ namespace MidaDor
             try
             {
 
-                // Images from a previous picture are released before being replaced, so switching
-                // pictures does not keep the old COM images alive.
-                if (_thumbPhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_thumbPhoto))
-                {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_thumbPhoto);
-                }
-
-                if (_imagePhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_imagePhoto))
-                {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_imagePhoto);
-                }
-
-                _thumbPhoto = Utility.GetThumbnail(System.IO.Path.Combine(Settings.CameraFolder, _photoFilename), thumbSize);
+                // Images from a previous picture, or from an overlapping load, are released as
+                // they are replaced, so switching pictures does not keep the old COM images alive.
+                replacePhoto(ref _thumbPhoto, Utility.GetThumbnail(System.IO.Path.Combine(Settings.CameraFolder, _photoFilename), thumbSize));
 
                 // Invoke on a closed form would throw, so the repaint is skipped once the form is
                 // gone.
@@ -173,14 +167,35 @@ namespace MidaDor
                     Invoke(showThumbHandler);
                 }
 
-                _imagePhoto = Utility.GetThumbnail(System.IO.Path.Combine(Settings.CameraFolder, _photoFilename), photoSize);
+                replacePhoto(ref _imagePhoto, Utility.GetThumbnail(System.IO.Path.Combine(Settings.CameraFolder, _photoFilename), photoSize));
             }
             catch (Exception ex)
             {
                 // On any failure both images become null, and the paint handlers then draw
                 // nothing.
-                _thumbPhoto = null;
-                _imagePhoto = null;
+                replacePhoto(ref _thumbPhoto, null);
+                replacePhoto(ref _imagePhoto, null);
+            }
+        }
+
+        /// <summary>
+        /// Puts newPhoto in photo and releases the image it replaces, under photoLock, so no image
+        /// is drawn or released again once released. A load that ends after Closed releases its
+        /// image at once.
+        /// </summary>
+        private void replacePhoto(ref MidaDor.Drawing.IImage photo, MidaDor.Drawing.IImage newPhoto)
+        {
+            lock (photoLock)
+            {
+                if (photo != null && System.Runtime.InteropServices.Marshal.IsComObject(photo))
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(photo);
+                }
+                photo = newPhoto;
+                if (closed && newPhoto != null)
+                {
+                    replacePhoto(ref photo, null);
+                }
             }
         }
 
@@ -247,6 +262,7 @@ namespace MidaDor
             };
 
             DialogResult dr = f.ShowDialog();
+            f.Dispose();
 
             if (DialogResult.OK == dr)
             {
@@ -308,7 +324,14 @@ namespace MidaDor
 
         private void updateMap(object o, EventArgs e)
         {
+            // The map it replaces is disposed, so zooming or changing the map type does not pile
+            // up bitmaps.
+            System.Drawing.Image oldMap = pbMap.Image;
             pbMap.Image = mapImage;
+            if (oldMap != null && oldMap != mapImage)
+            {
+                oldMap.Dispose();
+            }
         }
 
         private void loadMap()
@@ -400,15 +423,9 @@ namespace MidaDor
 
         private void frmPictureDetail_Closed(object sender, EventArgs e)
         {
-            if (_thumbPhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_thumbPhoto))
-            {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_thumbPhoto);
-            }
-
-            if (_imagePhoto != null && System.Runtime.InteropServices.Marshal.IsComObject(_imagePhoto))
-            {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_imagePhoto);
-            }
+            closed = true;
+            replacePhoto(ref _thumbPhoto, null);
+            replacePhoto(ref _imagePhoto, null);
 
             // The camera roll registration is cleared so later status updates are not sent to a
             // closed form.
@@ -442,7 +459,7 @@ namespace MidaDor
                         AttributeList newList = new AttributeList(lists.curList);
                         Utility.savePictureAttributes(_photoFilename, newList, gpsPoint);
                         // Reassigning the property reloads the picture so the screen shows the
-                        // freshly saved empty form; it also adds another attribute column.
+                        // freshly saved empty form.
                         PhotoFilename = _photoFilename;
                     }
                 }
@@ -550,17 +567,23 @@ namespace MidaDor
 
         private void pnlPhoto_Paint(object sender, PaintEventArgs e)
         {
-            if (_thumbPhoto != null)
+            lock (photoLock)
             {
-                e.Graphics.DrawImageAlphaChannel(_thumbPhoto, 0, 0);
+                if (_thumbPhoto != null)
+                {
+                    e.Graphics.DrawImageAlphaChannel(_thumbPhoto, 0, 0);
+                }
             }
         }
 
         private void pnlFullPhoto_Paint(object sender, PaintEventArgs e)
         {
-            if (_imagePhoto != null)
+            lock (photoLock)
             {
-                e.Graphics.DrawImageAlphaChannel(_imagePhoto, 0, 0);
+                if (_imagePhoto != null)
+                {
+                    e.Graphics.DrawImageAlphaChannel(_imagePhoto, 0, 0);
+                }
             }
         }
 

@@ -146,6 +146,7 @@ namespace MidaDor.Tests
             Ui.Click(Ui.Get<MenuItem>(detail, "menuItem1"));
             Ui.WaitFor(() => map.Image != null, 10);
             Image roads = map.Image;
+            Color roadsPixel = ((Bitmap)roads).GetPixel(5, 5);
 
             Ui.Click(Ui.Get<MenuItem>(detail, "menuZoomIn"));
             Assert.Equal(8, Settings.ZoomLevel);
@@ -154,7 +155,7 @@ namespace MidaDor.Tests
             Image zoomed = map.Image;
             Ui.Click(Ui.Get<MenuItem>(detail, "menuSatellite"));
             Ui.WaitFor(() => map.Image != zoomed, 10);
-            Assert.NotEqual(((Bitmap)roads).GetPixel(5, 5), ((Bitmap)map.Image).GetPixel(5, 5));
+            Assert.NotEqual(roadsPixel, ((Bitmap)map.Image).GetPixel(5, 5));
             detail.Close();
         }
     }

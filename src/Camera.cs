@@ -95,6 +95,7 @@ namespace MidaDor
                 // goes into neither the roll nor the attribute store.
                 if (pic_form.ShowDialog() != DialogResult.OK)
                 {
+                    pic_form.Dispose();
                     return;
                 }
 
@@ -157,6 +158,7 @@ namespace MidaDor
 
                     MessageBox.Show("Could not save photo: \n\n" + e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 }
+                pic_form.Dispose();
 
    
 

@@ -109,6 +109,7 @@ namespace MidaDor
 			frmValues myValuesForm = new frmValues() { listName = _photoAttrListName, attrFromList = attributeFromList, attr = attributeFromList };
 
 			myValuesForm.ShowDialog();
+			myValuesForm.Dispose();
 
 			updateValues();
 		}

@@ -867,60 +867,70 @@ namespace MidaDor {
                         // child closes, and then refreshes this page.
                         frmSettings frmSettings = new frmSettings(SettingsPages.Camera);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Units:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.Units);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.GPS:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.GPS);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Advanced:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.Advanced);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Cloud:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.Cloud);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Coordinate:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.CoordinateUnits);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Altitude:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.AltitudeFormats);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.CameraQuality:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.CameraQuality);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.RequiredAccuracy:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.RequiredAccuracy);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.FilenameAttribute:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.FilenameAttributes);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 // The laser page is shown modally. This form's rows are refreshed once it closes.
@@ -928,6 +938,7 @@ namespace MidaDor {
                     {
                         frmLaserConnect frmLaserConnect = new frmLaserConnect();
                         frmLaserConnect.ShowDialog();
+                        frmLaserConnect.Dispose();
                     }
                     break;
                 case SettingsItem.FilenamePrefix:
@@ -942,12 +953,14 @@ namespace MidaDor {
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.GPS_Port);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Baud:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.GPS_Baud);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.ClearLock:
@@ -1079,12 +1092,14 @@ namespace MidaDor {
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.Cloud_Provider);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Cloud_SubFolder:
                     {
                         frmSettings frmSettings = new frmSettings(SettingsPages.Cloud_SubFolder);
                         frmSettings.ShowDialog();
+                        frmSettings.Dispose();
                     }
                     break;
                 case SettingsItem.Cloud_WiFiOnly:
@@ -1157,6 +1172,7 @@ namespace MidaDor {
                 frmValue = frmTextEntry.frmValue;
                 Settings.SaveSettings();
             }
+            frmTextEntry.Dispose();
         }
         /// <summary>
         /// The image sizes follow highDPI in the same 2:1 ratio as itemHeight, so the pictures stay
@@ -1201,6 +1217,7 @@ namespace MidaDor {
                     break;
             }
             frmHelp.ShowDialog();
+            frmHelp.Dispose();
         }
     }
 }

@@ -194,6 +194,7 @@ namespace MidaDor
             frmHelp helpForm = new frmHelp();
             helpForm.helpPage = "WM-HelpValues.html";
             helpForm.ShowDialog();
+            helpForm.Dispose();
         }
 
         #region Designer Construction
@@ -203,6 +204,10 @@ namespace MidaDor
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                laserForm.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -57,8 +58,8 @@ namespace MidaDor
 								cloudState = (CloudStates)int.Parse(line[2]),
 								gpsPoint = { 
 									Time = new DateTime(long.Parse(line[1])),	// time
-									Lat = line[3].Equals("NaN") ? double.NaN : double.Parse(line[3]),	// lattitude
-									Lon = line[4].Equals("NaN") ? double.NaN : double.Parse(line[4]),	// Longitude
+									Lat = line[3].Equals("NaN") ? double.NaN : double.Parse(line[3], CultureInfo.InvariantCulture),	// lattitude
+									Lon = line[4].Equals("NaN") ? double.NaN : double.Parse(line[4], CultureInfo.InvariantCulture),	// Longitude
 									Fix = int.Parse(line[5])	// Fix
 								}
 							};
@@ -95,14 +96,15 @@ namespace MidaDor
 					{
 						// gpsPoint.Time is read without a null check, so a photo with no gpsPoint
 						// throws here and the catch below ends the save with a partial file.
-						sw.WriteLine("{0},{1},{2},{3},{4},{5}",
+						// Invariant culture keeps a dot in the coordinates, so no comma splits a column.
+						sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}",
 										 photo.Value.fileName,
 										 photo.Value.gpsPoint.Time.Ticks,
 										 (int)photo.Value.cloudState,
 										 		   photo.Value.gpsPoint == null ? double.NaN : photo.Value.gpsPoint.Lat, 	// lattitude
 										 		   photo.Value.gpsPoint == null ? double.NaN : photo.Value.gpsPoint.Lon,	// Longitude
 										 		   photo.Value.gpsPoint == null ? 0 : photo.Value.gpsPoint.Fix	// Fix
-										 );
+										 ));
 					}
                 }      
             }

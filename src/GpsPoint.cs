@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MidaDor {
     /// <summary>
@@ -232,7 +233,7 @@ namespace MidaDor {
                         // and stored as 453 ms.
                         if (aryLine[1].Length > 7 && aryLine[1][6] == '.')
                         {
-                            frac = double.Parse("0" + aryLine[1].Substring(6, aryLine[1].Length - 6));
+                            frac = double.Parse("0" + aryLine[1].Substring(6, aryLine[1].Length - 6), CultureInfo.InvariantCulture);
                         }
 
                         // Set the Time.
@@ -262,10 +263,10 @@ namespace MidaDor {
 
                             // Lat is in NMEA as DDMM.MMM, need to break into where the decimal is
                             // add would have, and then convert to 0DD.dddddd
-                            double aFrac = double.Parse(aryLine[3].Substring(0, 2));
+                            double aFrac = double.Parse(aryLine[3].Substring(0, 2), CultureInfo.InvariantCulture);
                             // Minutes to decimal degrees, e.g. "3740.0521" gives 37 + 40.0521/60 =
                             // 37.667535.
-                            double aMin = double.Parse(aryLine[3].Substring(2, aryLine[3].Length - 2));
+                            double aMin = double.Parse(aryLine[3].Substring(2, aryLine[3].Length - 2), CultureInfo.InvariantCulture);
                             Lat = aFrac + (aMin / 60);
 
                             // Deal with Lat Direction
@@ -278,10 +279,10 @@ namespace MidaDor {
 
                             // Lon is in NMEA as DDDMM.MMM, need to break into where the decimal is
                             // add would have, and then convert to 0DDD.dddddd
-                            aFrac = double.Parse(aryLine[5].Substring(0, 3));
+                            aFrac = double.Parse(aryLine[5].Substring(0, 3), CultureInfo.InvariantCulture);
                             // Longitude has three degree digits, e.g. "08421.1820" gives 84 +
                             // 21.1820/60 = 84.353033.
-                            aMin = double.Parse(aryLine[5].Substring(3, aryLine[5].Length - 3));
+                            aMin = double.Parse(aryLine[5].Substring(3, aryLine[5].Length - 3), CultureInfo.InvariantCulture);
                             Lon = aFrac + (aMin / 60);
 
                             // Deal with Lon Direction
@@ -303,7 +304,7 @@ namespace MidaDor {
                     if (aryLine.Length > 8 && aryLine[8].Length > 0)
                     {
                         // Parse Heading
-                        Double aHeading = double.Parse(aryLine[8]);
+                        Double aHeading = double.Parse(aryLine[8], CultureInfo.InvariantCulture);
                         Heading = aHeading;
                     }
                 }
@@ -338,7 +339,7 @@ namespace MidaDor {
                     if (aryLine.Length > 15 && aryLine[15].Length > 0)
                     {
                         // Parse the Pdop
-                        Double aPdop = double.Parse(aryLine[15]);
+                        Double aPdop = double.Parse(aryLine[15], CultureInfo.InvariantCulture);
                         Pdop = aPdop;
                     }
 
@@ -347,7 +348,7 @@ namespace MidaDor {
                     if (aryLine.Length > 16 && aryLine[16].Length > 0)
                     {
                         // Parse the Hdop
-                        Double aHdop = double.Parse(aryLine[16]);
+                        Double aHdop = double.Parse(aryLine[16], CultureInfo.InvariantCulture);
                         Hdop = aHdop;
                     }
                 }
@@ -380,7 +381,7 @@ namespace MidaDor {
                     if (aryLine.Length > 9 && aryLine[9].Length > 0 && !double.IsNaN(Lat))
                     {
                         // Parse the Elevation above sea level
-                        Double aElev = double.Parse(aryLine[9]);
+                        Double aElev = double.Parse(aryLine[9], CultureInfo.InvariantCulture);
                         Elev = aElev;
                     }
                 }
@@ -407,8 +408,8 @@ namespace MidaDor {
                     if (aryLine.Length > 7 && aryLine[6].Length > 0 && aryLine[7].Length > 0)
                     {
                         // GST fields 6 and 7 are the latitude and longitude error in metres.
-                        double aLat = double.Parse(aryLine[6]);
-                        double aLon = double.Parse(aryLine[7]);
+                        double aLat = double.Parse(aryLine[6], CultureInfo.InvariantCulture);
+                        double aLon = double.Parse(aryLine[7], CultureInfo.InvariantCulture);
                         // Horizontal error is the root of the sum of squares, e.g. 0.023 and 0.020
                         // give about 0.0305.
                         double aAccuracy = Math.Sqrt(aLat * aLat + aLon * aLon);

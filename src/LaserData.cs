@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO.Ports;
@@ -199,7 +200,7 @@ namespace MidaDor
                             {
                                 try
                                 {
-                                    horiz_distance = Double.Parse(lineParts[2].Substring(0, lineParts[2].Length - extraLen));
+                                    horiz_distance = Double.Parse(lineParts[2].Substring(0, lineParts[2].Length - extraLen), CultureInfo.InvariantCulture);
                                     horiz_distance *= DistanceConvert(lineParts[3][0]);
                                 }
                                 catch (Exception)
@@ -215,7 +216,7 @@ namespace MidaDor
                                 {
                                     try
                                     {
-                                        azimuth = Double.Parse(lineParts[4]);
+                                        azimuth = Double.Parse(lineParts[4], CultureInfo.InvariantCulture);
                                         azimuth *= AngleConvert(lineParts[5][0]);
                                     }
                                     catch (Exception)
@@ -231,7 +232,7 @@ namespace MidaDor
                             {
                                 try
                                 {
-                                    inclination = Double.Parse(lineParts[6]);
+                                    inclination = Double.Parse(lineParts[6], CultureInfo.InvariantCulture);
                                     inclination *= AngleConvert(lineParts[7][0]);
                                 }
                                 catch (Exception)
@@ -244,7 +245,7 @@ namespace MidaDor
                             {
                                 try
                                 {
-                                    slope_distance = Double.Parse(lineParts[8].Substring(0, lineParts[8].Length - extraLen));
+                                    slope_distance = Double.Parse(lineParts[8].Substring(0, lineParts[8].Length - extraLen), CultureInfo.InvariantCulture);
                                     slope_distance *= DistanceConvert(lineParts[9][0]);
                                 }
                                 catch (Exception)
@@ -280,7 +281,7 @@ namespace MidaDor
                         {
                             try
                             {
-                                horiz_distance = Double.Parse(lineParts[2]);
+                                horiz_distance = Double.Parse(lineParts[2], CultureInfo.InvariantCulture);
                                 horiz_distance *= DistanceConvert(lineParts[3][0]);
                             }
                             catch (Exception)
@@ -293,7 +294,7 @@ namespace MidaDor
                         {
                             try
                             {
-                                azimuth = Double.Parse(lineParts[5]);
+                                azimuth = Double.Parse(lineParts[5], CultureInfo.InvariantCulture);
                                 azimuth *= AngleConvert(lineParts[6][0]);
                             }
                             catch (Exception)
@@ -306,7 +307,7 @@ namespace MidaDor
                         {
                             try
                             {
-                                inclination = Double.Parse(lineParts[8]);
+                                inclination = Double.Parse(lineParts[8], CultureInfo.InvariantCulture);
                                 inclination *= AngleConvert(lineParts[9][0]);
                             }
                             catch (Exception)
@@ -319,7 +320,7 @@ namespace MidaDor
                         {
                             try
                             {
-                                slope_distance = Double.Parse(lineParts[11]);
+                                slope_distance = Double.Parse(lineParts[11], CultureInfo.InvariantCulture);
                                 slope_distance *= DistanceConvert(lineParts[12][0]);
                             }
                             catch (Exception)
@@ -332,7 +333,7 @@ namespace MidaDor
                         {
                             try
                             {
-                                vert_distance = Double.Parse(lineParts[14]);
+                                vert_distance = Double.Parse(lineParts[14], CultureInfo.InvariantCulture);
 
                                 vert_distance *= DistanceConvert(lineParts[15][0]);
                             }
@@ -362,7 +363,7 @@ namespace MidaDor
                         {
                             try
                             {
-                                height = Double.Parse(lineParts[2].Substring(0, lineParts[2].Length - extraLen));
+                                height = Double.Parse(lineParts[2].Substring(0, lineParts[2].Length - extraLen), CultureInfo.InvariantCulture);
                                 height *= DistanceConvert(lineParts[3][0]);
                             }
                             catch (Exception)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -43,6 +44,43 @@ namespace MidaDor.Tests
             Assert.Equal(new DateTime(2007, 9, 14, 6, 50, 36, 453, DateTimeKind.Utc), Utility.CurPoint.Time);
             gps.Close();
             Assert.False(Ui.Get<WindowsGPS>(gps, "gps").Opened);
+        }
+
+        /// <summary>
+        /// Runs test with the thread's culture set to one whose decimal separator is a comma.
+        /// </summary>
+        internal static void UnderCommaDecimals(Action test)
+        {
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                test();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void GpsAndLaserSentencesReadTheirDotDecimalsUnderACommaLocale()
+        {
+            GpsPoint point = new GpsPoint();
+            UnderCommaDecimals(() =>
+            {
+                point.ParseNMEA(Rmc("3740.0521"));
+                point.ParseNMEA("$GPGGA,065036.453,3740.0521,N,08421.1820,W,2,06,1.2,251.3,M,,,,*00");
+                Settings.laserData.ParseLaserNMEA("$PTNLA,HV,12.5,M,45.0,D,10.0,D,12.7,M*00");
+            });
+
+            Assert.Equal(37 + 40.0521 / 60, point.Lat, 9);
+            Assert.Equal(-(84 + 21.1820 / 60), point.Lon, 9);
+            Assert.Equal(251.3, point.Elev);
+            Assert.Equal(new DateTime(2007, 9, 14, 6, 50, 36, 453), point.Time);
+            Assert.Equal(12.5, Settings.laserData.horiz_distance);
+            Assert.Equal(45.0, Settings.laserData.azimuth);
+            Assert.Equal(12.7, Settings.laserData.slope_distance);
         }
 
         [Fact]

@@ -103,6 +103,22 @@ namespace MidaDor.Tests
         }
 
         [Fact]
+        public void CameraRollKeepsItsCoordinatesUnderACommaLocale()
+        {
+            Utility.cameraRoll.photoList.Add("a.jpg", new PhotoInfo("a.jpg", new GpsPoint() { Lat = 51.5, Lon = -0.25, Fix = 2 }));
+            DeviceTests.UnderCommaDecimals(() =>
+            {
+                CameraRoll.saveCameraRoll();
+                CameraRoll.loadCameraRoll();
+            });
+
+            GpsPoint point = Utility.cameraRoll.photoList["a.jpg"].gpsPoint;
+            Assert.Equal(51.5, point.Lat);
+            Assert.Equal(-0.25, point.Lon);
+            Assert.Equal(2, point.Fix);
+        }
+
+        [Fact]
         public void ReloadAddsDroppedPhotosAndDropsDeletedOnes()
         {
             Jpeg("dropped.jpg");

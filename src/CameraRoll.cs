@@ -91,6 +91,7 @@ namespace MidaDor
 				}
 				
                 using (StreamWriter sw = new StreamWriter(CameraRoll.cameraRollFile))
+                lock (Utility.cameraRoll.photoList)
                 {
 					foreach (System.Collections.Generic.KeyValuePair<string,PhotoInfo> photo in Utility.cameraRoll.photoList)
 					{
@@ -120,6 +121,7 @@ namespace MidaDor
 			// add any new images to the camera roll
 			reloadCameraRoll();
 			
+			lock (photoList)
         	foreach(KeyValuePair<string,PhotoInfo> photo in this.photoList.Where(photo => photo.Value.thumbNail == null))
         	{   // higher res thumbnails for the high dpi/resolution screens
 				photo.Value.loadThumbnail(Settings.highDPI?(uint)56:(uint)28);       		
@@ -129,6 +131,7 @@ namespace MidaDor
 		public void reloadCameraRoll()
 		{
 			List<string> notFound = new List<string>();
+			lock (photoList)
 			try
 			{
 			// check for pictures that have been deleted from folder
@@ -207,8 +210,13 @@ namespace MidaDor
             {
                 try
                 {
+                    // The camera and the thumbnail reload change the list on other threads, so
+                    // this thread walks a copy taken under the list's lock.
+                    KeyValuePair<string,PhotoInfo>[] photos;
+                    lock (Utility.cameraRoll.photoList)
+                        photos = Utility.cameraRoll.photoList.ToArray();
                     if ((Settings.Cloud_Provider == "DropBox") && Utility.dropBox.LoggedIn )
-                        foreach (KeyValuePair<string,PhotoInfo> photo in Utility.cameraRoll.photoList)	
+                        foreach (KeyValuePair<string,PhotoInfo> photo in photos)	
                         {
                             // Internet is checked per photo, so a lost connection leaves the
                             // remaining photos queued for a later pass.
@@ -227,10 +235,11 @@ namespace MidaDor
                                         out gps);
 
                                         // get attribute value matching upoad subfolder selection
-                                        string attrVal = attributes.AttributeValue(Settings.Cloud_SubFolder);
+                                        string attrVal = attributes?.AttributeValue(Settings.Cloud_SubFolder);
                                         
-                                        // Photos with no value for the chosen attribute go into
-                                        // the base folder instead of an empty subfolder.
+                                        // Photos with no stored attributes, or no value for the
+                                        // chosen attribute, go into the base folder instead of an
+                                        // empty subfolder.
                                         if (!string.IsNullOrEmpty(attrVal))
                                             cloudPath += "\\" + attrVal;	// construst upload path
                                         
@@ -239,16 +248,25 @@ namespace MidaDor
 							// Marked Uploading before the call so the UI can show progress while
 							// the upload blocks this thread.
 							photo.Value.cloudState = CloudStates.Uploading;
-                           	// update UI
-                            if ((Utility.cameraRoll.updateForm != null) && !Utility.cameraRoll.updateForm.IsDisposed &&
-                            		(Utility.cameraRoll.updateDataHandler != null))
-                                Utility.cameraRoll.updateForm.Invoke(Utility.cameraRoll.updateDataHandler);
+                            try
+                            {
+                                // update UI
+                                if ((Utility.cameraRoll.updateForm != null) && !Utility.cameraRoll.updateForm.IsDisposed &&
+                                		(Utility.cameraRoll.updateDataHandler != null))
+                                    Utility.cameraRoll.updateForm.Invoke(Utility.cameraRoll.updateDataHandler);
 
-							// Any upload that returns false becomes Error and is not retried,
-							// since only Queued photos are picked up.
-							photo.Value.cloudState = Utility.dropBox.UploadFile(
-							          photo.Value.fileName,
-							          cloudPath)?CloudStates.Uploaded:CloudStates.Error;	// add correct subfolder
+                                // Any upload that returns false or throws becomes Error and is not
+                                // retried, since only Queued photos are picked up.
+                                photo.Value.cloudState = Utility.dropBox.UploadFile(
+                                          photo.Value.fileName,
+                                          cloudPath)?CloudStates.Uploaded:CloudStates.Error;	// add correct subfolder
+                            }
+                            catch (Exception)
+                            {
+                                // A throw from the upload or the UI update must not leave the
+                                // photo Uploading, which nothing picks up again.
+                                photo.Value.cloudState = CloudStates.Error;
+                            }
 							
                            	// update UI
                             if ((Utility.cameraRoll.updateForm != null) && !Utility.cameraRoll.updateForm.IsDisposed &&

@@ -307,7 +307,7 @@ namespace MidaDor
                 from XmlNode attributeListPropertiesNode in attributeListPropertiesList
                 from XmlNode attributeListPropertiesItem in attributeListPropertiesNode.ChildNodes
                 where attributeListPropertiesItem.Name == "Locked"
-                select attributeListPropertiesNode)
+                select attributeListPropertiesItem)
             {
                 IsLocked = checkIt.InnerText == "True";
             }

@@ -89,6 +89,24 @@ namespace MidaDor.Tests
         }
 
         [Fact]
+        public void LockedListIsSavedLockedAgain()
+        {
+            string list = Path.Combine(Utility.getListsDir(), "Locked Survey.gseal");
+            File.WriteAllText(list, "<?xml version=\"1.0\"?><AttributeListPickCollection><AttributeListProperties><Locked>True</Locked><Name>Locked Survey</Name></AttributeListProperties>"
+                + Pick("Plot No", "Memo01", 0, "True", "") + "</AttributeListPickCollection>");
+            string saved = Path.Combine(folder, "Locked Survey.gseal");
+            try
+            {
+                new AttributeList("Locked Survey").ObjectToXml(saved);
+            }
+            finally
+            {
+                File.Delete(list);
+            }
+            Assert.Contains("<Locked>True</Locked>", File.ReadAllText(saved));
+        }
+
+        [Fact]
         public void TextEntryChangesTheCameraFolderOnlyOnOk()
         {
             frmSettings page = new frmSettings(frmSettings.SettingsPages.Camera);

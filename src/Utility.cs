@@ -187,10 +187,11 @@ namespace MidaDor
         }
         public static IImage GetThumbnail(string fileName, uint x)
         {
-            // GetImage may return null here, in which case GetThumbnail throws and the finally
-            // also faces a null.
+            // GetImage returns null for a missing or unreadable file, which gives no thumbnail.
             IImage pImage = GetImage(fileName);
             IImage thumbnail;
+            if (pImage == null)
+                return null;
             try
             {
                 // Thumbnail is square, x by x pixels.
@@ -243,7 +244,7 @@ namespace MidaDor
                     // Milliseconds since the epoch, e.g. 1.5 s after it is written as 1500.
                     writeDataAttribute(writer, "Time", string.Format("{0}", (long)(point.Time - JanFirst1970).TotalMilliseconds));
                     writeDataAttribute(writer, "Lock", string.Format("{0}", point.Lock ? 1 : 0));
-                    if (!double.IsNaN(point.Heading) || !double.IsNaN(point.LaserDistance))
+                    if (!double.IsNaN(point.Heading) || !double.IsNaN(point.LaserDirection))
                     {
                         // Laser direction wins over compass heading when both exist; the reader
                         // loads this value back into Heading.
@@ -545,6 +546,8 @@ namespace MidaDor
             }
             catch (Exception)   /* suppress exceptions since we really don't care */
             {
+                attrList = null;
+                gpsPoint = null;
             }
         }
 

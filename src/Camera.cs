@@ -144,7 +144,8 @@ namespace MidaDor
                     }
 
                     // The roll is keyed by file name, so it must match the name after any rename.
-                    Utility.cameraRoll.photoList.Add(Path.GetFileName(fileSource), photoInfo);
+                    lock (Utility.cameraRoll.photoList)
+                        Utility.cameraRoll.photoList.Add(Path.GetFileName(fileSource), photoInfo);
 
                     Utility.loadAllThumbnailsInBackground();
 

@@ -95,12 +95,10 @@ namespace MidaDor
                 {
 					foreach (System.Collections.Generic.KeyValuePair<string,PhotoInfo> photo in Utility.cameraRoll.photoList)
 					{
-						// gpsPoint.Time is read without a null check, so a photo with no gpsPoint
-						// throws here and the catch below ends the save with a partial file.
 						// Invariant culture keeps a dot in the coordinates, so no comma splits a column.
 						sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}",
 										 photo.Value.fileName,
-										 photo.Value.gpsPoint.Time.Ticks,
+										 photo.Value.gpsPoint == null ? 0 : photo.Value.gpsPoint.Time.Ticks,
 										 (int)photo.Value.cloudState,
 										 		   photo.Value.gpsPoint == null ? double.NaN : photo.Value.gpsPoint.Lat, 	// lattitude
 										 		   photo.Value.gpsPoint == null ? double.NaN : photo.Value.gpsPoint.Lon,	// Longitude

@@ -279,6 +279,7 @@ namespace MidaDor
                 double lon2 = -180;
 
                 // Newest first; a photo with no GPS point sorts last and shows "--" for its time.
+                lock (Utility.cameraRoll.photoList)
                 foreach (KeyValuePair<string, PhotoInfo> photoOp in Utility.cameraRoll.photoList.OrderByDescending(kp => kp.Value.gpsPoint == null ? DateTime.MinValue : kp.Value.gpsPoint.Time))
                 {
                     ListViewItem listViewItem = new ListViewItem(photoOp.Key);
@@ -543,7 +544,8 @@ namespace MidaDor
                     // The order is file first, then the dictionary entry, then the list row, then
                     // saving. If the file delete throws, nothing else changes.
                     File.Delete(Path.Combine(Settings.CameraFolder, listView.FocusedItem.Text));
-                    Utility.cameraRoll.photoList.Remove(listView.FocusedItem.Text);
+                    lock (Utility.cameraRoll.photoList)
+                        Utility.cameraRoll.photoList.Remove(listView.FocusedItem.Text);
                     listView.Items.RemoveAt(listView.SelectedIndices[0]);
                     Settings.SaveCameraRoll();
                 }

@@ -561,7 +561,8 @@ namespace MidaDor
 						pi.cloudState = CloudStates.Queued;
 
 
-					Utility.cameraRoll.photoList[System.IO.Path.GetFileName(fullFilename)] = pi;
+					lock (Utility.cameraRoll.photoList)
+						Utility.cameraRoll.photoList[System.IO.Path.GetFileName(fullFilename)] = pi;
 				}
 			}
 			catch (Exception e)

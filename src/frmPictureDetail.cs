@@ -309,7 +309,8 @@ namespace MidaDor
                 try
                 {
                     File.Delete(Path.Combine(Settings.CameraFolder, _photoFilename));                    
-                    Utility.cameraRoll.photoList.Remove(_photoFilename);
+                    lock (Utility.cameraRoll.photoList)
+                        Utility.cameraRoll.photoList.Remove(_photoFilename);
                     Settings.SaveCameraRoll();
                     // Retry tells the caller the photo is gone, so it can move on rather than
                     // redisplay it.

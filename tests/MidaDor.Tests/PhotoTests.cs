@@ -89,6 +89,7 @@ namespace MidaDor.Tests
             GpsPoint point = new GpsPoint() { Lat = 51.5, Lon = -0.1, Fix = 2, Time = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc) };
             Utility.cameraRoll.photoList.Add("a.jpg", new PhotoInfo("a.jpg", point) { cloudState = CloudStates.Uploaded });
             Utility.cameraRoll.photoList.Add("b.jpg", new PhotoInfo("b.jpg", new GpsPoint()));
+            Utility.cameraRoll.photoList.Add("n.jpg", new PhotoInfo("n.jpg", null));
             CameraRoll.saveCameraRoll();
 
             CameraRoll.loadCameraRoll();
@@ -99,6 +100,7 @@ namespace MidaDor.Tests
             Assert.Equal(2, a.gpsPoint.Fix);
             Assert.Equal(point.Time.Ticks, a.gpsPoint.Time.Ticks);
             Assert.True(double.IsNaN(Utility.cameraRoll.photoList["b.jpg"].gpsPoint.Lat));
+            Assert.True(double.IsNaN(Utility.cameraRoll.photoList["n.jpg"].gpsPoint.Lat));
             Assert.Null(Utility.cameraRoll.photoList["c.jpg"]);
         }
 

@@ -264,7 +264,7 @@ namespace MidaDor
         {
             // Identifiers past Memo40 have no named field slot, so the stored name is replaced by
             // the enum's own name.
-            if ((int)uniqueId > (int)UniqueIdEnum.Memo40)
+            if (uniqueId > UniqueIdEnum.Memo40)
             {
                 name = uniqueId.ToString();
             }

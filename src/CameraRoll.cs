@@ -221,9 +221,9 @@ namespace MidaDor
                             if ((photo.Value.cloudState == CloudStates.Queued) && Utility.hasInternet())
                             {   // set up cloud path
                                 string cloudPath = Settings.Cloud_Path;	// origin folder for uploads				
-                                // A subfolder setting of 0 means uploads go straight into the
+                                // A subfolder setting of None means uploads go straight into the
                                 // cloud path.
-                                if ((int)Settings.Cloud_SubFolder != 0)
+                                if (Settings.Cloud_SubFolder != UniqueIdEnum.None)
                                 {
                                     AttributeList attributes;
                                     GpsPoint gps;

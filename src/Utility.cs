@@ -341,7 +341,7 @@ namespace MidaDor
             textWriter.WriteStartElement("UniqueID");
             // Attributes with no unique id store their name instead, so the reader can map it back
             // by name.
-            textWriter.WriteString((int)(attr.UniqueID) == 0 ? attr.Name : attr.UniqueID.ToString());
+            textWriter.WriteString(attr.UniqueID == UniqueIdEnum.None ? attr.Name : attr.UniqueID.ToString());
             textWriter.WriteEndElement();
             textWriter.WriteStartElement("DisplayIndex");
             textWriter.WriteString(string.Format("{0}", attr.DisplayOrder));
@@ -519,7 +519,7 @@ namespace MidaDor
                                                 // Unknown special names such as the version and
                                                 // account fields are dropped; only attributes with a
                                                 // unique id are kept.
-                                                if ((int)attr.UniqueID != 0)
+                                                if (attr.UniqueID != UniqueIdEnum.None)
                                                 {
                                                     attrList.AttrList.Add(attr);
                                                 }

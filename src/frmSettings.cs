@@ -540,7 +540,7 @@ namespace MidaDor {
                             // RequiredAccuracySubStr is indexed in that row order. The check mark
                             // itself compares enum values, so it does not depend on that order.
                             case (int)SettingsItem.RequiredAccuracy_None:
-                                modifyItem(listViewItem, Settings.RequiredAccuracySubStr[0], SettingsItem.RequiredAccuracy_None, (int)Settings.RequiredAccuracy == 0 ? SettingsIcons.Checked : SettingsIcons.Unchecked);
+                                modifyItem(listViewItem, Settings.RequiredAccuracySubStr[0], SettingsItem.RequiredAccuracy_None, Settings.RequiredAccuracy == Settings.RequiredAccuracyValues.None ? SettingsIcons.Checked : SettingsIcons.Unchecked);
                                 break;
                             case (int)SettingsItem.RequiredAccuracy_High:
                                 modifyItem(listViewItem, Settings.RequiredAccuracySubStr[1], SettingsItem.RequiredAccuracy_High, Settings.RequiredAccuracy == Settings.RequiredAccuracyValues.High ? SettingsIcons.Checked : SettingsIcons.Unchecked);
@@ -569,7 +569,7 @@ namespace MidaDor {
                     case SettingsPages.AltitudeFormats:
                         switch ((int)listViewItem.Tag >> 8) {
                             case (int)SettingsItem.Feet:
-                                modifyItem(listViewItem, Settings.AltitudeFormatsSubStr[0], SettingsItem.Feet, (int)Settings.AltitudeFormat == 0 ? SettingsIcons.Checked : SettingsIcons.Unchecked);
+                                modifyItem(listViewItem, Settings.AltitudeFormatsSubStr[0], SettingsItem.Feet, Settings.AltitudeFormat == Settings.AltitudeFormats.Feet ? SettingsIcons.Checked : SettingsIcons.Unchecked);
                                 break;
                             case (int)SettingsItem.Meters:
                                 modifyItem(listViewItem, Settings.AltitudeFormatsSubStr[1], SettingsItem.Meters, Settings.AltitudeFormat == Settings.AltitudeFormats.Meters ? SettingsIcons.Checked : SettingsIcons.Unchecked);
@@ -676,13 +676,13 @@ namespace MidaDor {
             this.listView.Invalidate();
         }
         /// <summary>
-        /// Returns the attribute's report name. For any attribute other than value 0, the name from
+        /// Returns the attribute's report name. For any attribute other than None, the name from
         /// the attribute list is added in brackets when it is non-empty and differs from the report
         /// name; for example, report name "A" with list name "B" gives "A (B)".
         /// </summary>
         private string getAttributeName(UniqueIdEnum attr) {
             string attrReport = AttributeList.UniqueIDtoName(attr);
-            if ((int)attr != 0) {
+            if (attr != UniqueIdEnum.None) {
                 // The list is built from Settings.DefaultList on first use and kept for the life
                 // of this form. A change to DefaultList after that is not seen until a new form is
                 // opened.

@@ -239,11 +239,11 @@ namespace MidaDor
 					}
 					else if (returnedValues != null && returnedValues.ContainsKey("activate"))
 					{
-						Dictionary<string, object> returnedValue1s = (Dictionary<string, object>)returnedValues["activate"];
+						Dictionary<string, object> attribs = (Dictionary<string, object>)returnedValues["activate"];
 
-						identifier = (string)returnedValue1s["identifier"];
-						expirationDate = (string)returnedValue1s["expiration_date"];
-						skinID = (string)returnedValue1s["skin_id"];
+						identifier = (string)attribs["identifier"];
+						expirationDate = (string)attribs["expiration_date"];
+						skinID = (string)attribs["skin_id"];
 					}
 				}
 				catch (Exception ex)
@@ -493,11 +493,11 @@ namespace MidaDor
 					}
 					else if (returnedValues.ContainsKey("verify"))
 					{
-						Dictionary<string, object> returnedValue1s = (Dictionary<string, object>)returnedValues["verify"];
+						Dictionary<string, object> attribs = (Dictionary<string, object>)returnedValues["verify"];
 
-						identifier = (string)returnedValue1s["identifier"];
-						expirationDate = (string)returnedValue1s["expiration_date"];
-						skinID = (string)returnedValue1s["skin_id"];
+						identifier = (string)attribs["identifier"];
+						expirationDate = (string)attribs["expiration_date"];
+						skinID = (string)attribs["skin_id"];
 					}
 				}
 				catch (Exception ex)

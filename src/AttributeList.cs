@@ -303,13 +303,13 @@ namespace MidaDor
             xmlDoc.Load(attrListFile);
             var attributeListPropertiesList = xmlDoc.GetElementsByTagName("AttributeListProperties");
 
-            foreach (XmlNode checkIt in
+            foreach (XmlNode lockedNode in
                 from XmlNode attributeListPropertiesNode in attributeListPropertiesList
                 from XmlNode attributeListPropertiesItem in attributeListPropertiesNode.ChildNodes
                 where attributeListPropertiesItem.Name == "Locked"
                 select attributeListPropertiesItem)
             {
-                IsLocked = checkIt.InnerText == "True";
+                IsLocked = lockedNode.InnerText == "True";
             }
 
             //

@@ -165,7 +165,7 @@ namespace MidaDor
 			// save updated camera roll
 			Settings.SaveCameraRoll();
 			}
-			catch (SystemException XmlException)
+			catch (SystemException)
             {
                 throw;
             }

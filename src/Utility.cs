@@ -185,7 +185,7 @@ namespace MidaDor
             pImagingFactory.CreateImageFromBuffer(buf, (uint)buf.Length, BufferDisposalFlag.BufferDisposalFlagGlobalFree, out pImage);
             return pImage;
         }
-        public static IImage GetThumbnail(string fileName, uint x)
+        public static IImage GetThumbnail(string fileName, uint size)
         {
             // GetImage returns null for a missing or unreadable file, which gives no thumbnail.
             IImage pImage = GetImage(fileName);
@@ -194,8 +194,8 @@ namespace MidaDor
                 return null;
             try
             {
-                // Thumbnail is square, x by x pixels.
-                pImage.GetThumbnail(x, x, out thumbnail);
+                // Thumbnail is square, size by size pixels.
+                pImage.GetThumbnail(size, size, out thumbnail);
             }
             finally
             {

@@ -85,7 +85,7 @@ namespace MidaDor
 			InitializeComponent();
 		}
 
-		private void frmSerial_Load(object sender, EventArgs e) {
+		private void frmGPS_Load(object sender, EventArgs e) {
 		switch (Settings.RequiredAccuracy) {
 			case Settings.RequiredAccuracyValues.High:
 				req_accuracy = ACC_HIGH;
@@ -463,7 +463,7 @@ namespace MidaDor
 		private void menuItem2_Click(object sender, EventArgs e) {
 		}
 
-		private void frmSerial_Closed(object sender, EventArgs e) {
+		private void frmGPS_Closed(object sender, EventArgs e) {
 		}
 
 		/// <summary>
@@ -639,7 +639,7 @@ namespace MidaDor
 		/// Handlers are detached so GPS and laser events no longer call into this form once it
 		/// closes, and the internal GPS is closed.
 		/// </summary>
-		private void frmSerial_Closing(object sender, CancelEventArgs e)
+		private void frmGPS_Closing(object sender, CancelEventArgs e)
 		{
 			stopGPS();
 			Settings.laserData.updateDataHandler = null;
@@ -959,9 +959,9 @@ namespace MidaDor
 			this.Menu = this.mainMenu1;
 			this.Name = "frmGPS";
 			this.Text = "GPS Status";
-			this.Load += new System.EventHandler(this.frmSerial_Load);
-			this.Closed += new System.EventHandler(this.frmSerial_Closed);
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.frmSerial_Closing);
+			this.Load += new System.EventHandler(this.frmGPS_Load);
+			this.Closed += new System.EventHandler(this.frmGPS_Closed);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.frmGPS_Closing);
 			this.panel1.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}

@@ -201,7 +201,7 @@ namespace MidaDor
 
         private void loadCloudIcon()
         {
-            System.Drawing.Image sm = null;
+            System.Drawing.Image cloudIcon = null;
 
             // The cloud icon is shown only for the DropBox provider; for any other provider, or an
             // unprocessed or unknown photo, the icon is cleared.
@@ -212,11 +212,11 @@ namespace MidaDor
                 {
                     // The cloud state's numeric value is used directly as the image index, so both
                     // cloud image lists must hold one image per state in enum order.
-                    sm = Settings.highDPI ? imageListCloudLarge.Images[(int)pi.cloudState] : imageListCloudSmall.Images[(int)pi.cloudState];
+                    cloudIcon = Settings.highDPI ? imageListCloudLarge.Images[(int)pi.cloudState] : imageListCloudSmall.Images[(int)pi.cloudState];
                 }
             }
 
-            pbCloudIcon.Image = sm;
+            pbCloudIcon.Image = cloudIcon;
         }
 
         private void addGPSitem(string name, string value)

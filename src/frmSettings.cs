@@ -300,7 +300,7 @@ namespace MidaDor {
             this.Name = "frmSettings";
             this.Text = "Form1";
             this.Load += new System.EventHandler(this.frmSettings_Load);
-            this.Paint += new System.Windows.Forms.PaintEventHandler(this.DemoForm_Paint);
+            this.Paint += new System.Windows.Forms.PaintEventHandler(this.frmSettings_Paint);
             this.ResumeLayout(false);
         }
 
@@ -825,24 +825,23 @@ namespace MidaDor {
             updateList();
         }
         void listView_DrawItem(object sender,MidaDor.Controls.DrawListViewItemEventArgs e) {
-            // Despite the names, icon holds the SettingsItem from the high bits and picks the
-            // row's picture, and imageCount holds the low byte, a SettingsIcons value that picks
-            // from imageListIcons.
-            int icon = (int)e.Item.Tag >> 8;
-            int imageCount = (int)e.Item.Tag % 256;
+            // picture holds the SettingsItem from the high bits and picks the row's picture, and
+            // icon holds the low byte, a SettingsIcons value that picks from imageListIcons.
+            int picture = (int)e.Item.Tag >> 8;
+            int icon = (int)e.Item.Tag % 256;
             // Only SettingsItem values 0 to 58 have their own picture. Cloud_Provider_Dropbox,
             // Cloud_Provider_None and every Attr_ row (59 to 105) are drawn with picture 23, the
             // same index as SettingsItem.Default.
-            if (icon >= imageListSmall.Images.Count) {
-                icon = (int)SettingsItem.Default;
+            if (picture >= imageListSmall.Images.Count) {
+                picture = (int)SettingsItem.Default;
             }
-            Utility.DrawSettingsItem(e, imageListSmall.Images[icon], imageListIcons.Images[imageCount]);
+            Utility.DrawSettingsItem(e, imageListSmall.Images[picture], imageListIcons.Images[icon]);
         }
         /// <summary>
         /// Paints a silver-to-dark-gray gradient behind the list view, across the whole client
         /// area.
         /// </summary>
-        private void DemoForm_Paint(object sender, PaintEventArgs e) {
+        private void frmSettings_Paint(object sender, PaintEventArgs e) {
             e.Graphics.FillGradientRectangle(this.ClientRectangle, Color.Silver, Color.DarkGray, FillDirection.TopToBottom);
         }
 #pragma warning disable 169

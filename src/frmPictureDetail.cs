@@ -169,7 +169,7 @@ namespace MidaDor
 
                 replacePhoto(ref _imagePhoto, Utility.GetThumbnail(System.IO.Path.Combine(Settings.CameraFolder, _photoFilename), photoSize));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // On any failure both images become null, and the paint handlers then draw
                 // nothing.
@@ -316,7 +316,7 @@ namespace MidaDor
                     // redisplay it.
                     this.DialogResult = DialogResult.Retry;
                 }
-                catch (Exception ed)
+                catch (Exception)
                 {
                     MessageBox.Show("Could not delete photo.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 }
@@ -389,7 +389,7 @@ namespace MidaDor
                     Invoke(updateMapHandler);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
@@ -485,7 +485,7 @@ namespace MidaDor
                 {
                     Utility.cameraRoll.updateForm.Invoke(Utility.cameraRoll.updateDataHandler);
                 }
-                catch (Exception ed) { }
+                catch (Exception) { }
             }
 
             Settings.SaveCameraRoll();

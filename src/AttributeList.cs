@@ -342,8 +342,7 @@ namespace MidaDor
 
                     if (pickNode.Name == "ListPickUniqueID")
                     {
-                        var text = pickNode.InnerText;
-                        uniqueId = NameToUniqueID(text);
+                        uniqueId = NameToUniqueID(pickNode.InnerText);
                     }
 
                     // Only the exact text "True" counts; any other text, or a missing element,
@@ -377,11 +376,10 @@ namespace MidaDor
                     {
                         try
                         {
-                            var itemName = ((XmlNode)pickNode["ItemName"]).InnerText;
-                            var itemDispOrder = ((XmlNode)pickNode["ItemDisplayIndex"]).InnerText;
-                            var itemDispOrderInt = int.Parse(itemDispOrder);
+                            var itemName = pickNode["ItemName"].InnerText;
+                            var itemDispOrder = int.Parse(pickNode["ItemDisplayIndex"].InnerText);
 
-                            listPickItems.Add(new NameAndOrder(itemName, itemDispOrderInt));
+                            listPickItems.Add(new NameAndOrder(itemName, itemDispOrder));
                         }
                         catch
                         {
@@ -443,9 +441,7 @@ namespace MidaDor
                 tw.WriteEndElement();
 
                 tw.WriteStartElement("ListPickUniqueID");
-                var pickUniqueID = attr.UniqueID;
-                var pickUniqueIDStr = pickUniqueID.ToString();
-                tw.WriteString(pickUniqueIDStr);
+                tw.WriteString(attr.UniqueID.ToString());
                 tw.WriteEndElement();
 
                 tw.WriteStartElement("ListPickRequired");
@@ -453,8 +449,7 @@ namespace MidaDor
                 tw.WriteEndElement();
 
                 tw.WriteStartElement("ListPickUserInput");
-                var pickUserInput = attr.AllowTyping;
-                tw.WriteString(pickUserInput.ToString());
+                tw.WriteString(attr.AllowTyping.ToString());
                 tw.WriteEndElement();
 
                 tw.WriteStartElement("ListPickDisplayIndex");

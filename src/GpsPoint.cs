@@ -304,8 +304,7 @@ namespace MidaDor {
                     if (aryLine.Length > 8 && aryLine[8].Length > 0)
                     {
                         // Parse Heading
-                        Double aHeading = double.Parse(aryLine[8], CultureInfo.InvariantCulture);
-                        Heading = aHeading;
+                        Heading = double.Parse(aryLine[8], CultureInfo.InvariantCulture);
                     }
                 }
                 else if (aryLine[0].StartsWith("$GPGSA"))
@@ -318,8 +317,7 @@ namespace MidaDor {
                     if (aryLine.Length > 2 && aryLine[2].Length > 0)
                     {
                         // Parse the fix
-                        int aFix = int.Parse(aryLine[2]);
-                        Fix = aFix;
+                        Fix = int.Parse(aryLine[2]);
                     }
                     
                     // Look for the Satellites in Fix
@@ -339,8 +337,7 @@ namespace MidaDor {
                     if (aryLine.Length > 15 && aryLine[15].Length > 0)
                     {
                         // Parse the Pdop
-                        Double aPdop = double.Parse(aryLine[15], CultureInfo.InvariantCulture);
-                        Pdop = aPdop;
+                        Pdop = double.Parse(aryLine[15], CultureInfo.InvariantCulture);
                     }
 
                     // Field 16 is HDOP, after PDOP in field 15; in the sample these are 3.4 and
@@ -348,8 +345,7 @@ namespace MidaDor {
                     if (aryLine.Length > 16 && aryLine[16].Length > 0)
                     {
                         // Parse the Hdop
-                        Double aHdop = double.Parse(aryLine[16], CultureInfo.InvariantCulture);
-                        Hdop = aHdop;
+                        Hdop = double.Parse(aryLine[16], CultureInfo.InvariantCulture);
                     }
                 }
                 else if (aryLine[0].StartsWith("$GPGGA"))
@@ -365,24 +361,21 @@ namespace MidaDor {
                     {
                         // If the field is empty I don't even want to call int.Parse
                         // because it will throw and exception.
-                        int iFix = int.Parse(aryLine[6]);
                         // Quality indicator 2 means a differential fix; any other value clears
                         // Diff.
-                        Diff = iFix == 2;
+                        Diff = int.Parse(aryLine[6]) == 2;
                     }
                     if (aryLine.Length > 7 && aryLine[7].Length > 0)
                     {
                         // Parse the SatInTrack
-                        int iSatInTrack = int.Parse(aryLine[7]);
-                        SatInTrack = iSatInTrack;
+                        SatInTrack = int.Parse(aryLine[7]);
                     }
                     // Elevation is kept only once a latitude exists, so no height is stored
                     // without a position.
                     if (aryLine.Length > 9 && aryLine[9].Length > 0 && !double.IsNaN(Lat))
                     {
                         // Parse the Elevation above sea level
-                        Double aElev = double.Parse(aryLine[9], CultureInfo.InvariantCulture);
-                        Elev = aElev;
+                        Elev = double.Parse(aryLine[9], CultureInfo.InvariantCulture);
                     }
                 }
                 else if (aryLine[0].StartsWith("$GPGSV"))
@@ -396,8 +389,7 @@ namespace MidaDor {
                     if (aryLine.Length > 3 && aryLine[3].Length > 0)
                     {
                         // Parse the SatInView
-                        int iSatInView = int.Parse(aryLine[3]);
-                        SatInView = iSatInView;
+                        SatInView = int.Parse(aryLine[3]);
                     }
                 }
                 else if (aryLine[0].StartsWith("$GPGST"))
@@ -412,8 +404,7 @@ namespace MidaDor {
                         double aLon = double.Parse(aryLine[7], CultureInfo.InvariantCulture);
                         // Horizontal error is the root of the sum of squares, e.g. 0.023 and 0.020
                         // give about 0.0305.
-                        double aAccuracy = Math.Sqrt(aLat * aLat + aLon * aLon);
-                        Accuracy = aAccuracy;
+                        Accuracy = Math.Sqrt(aLat * aLat + aLon * aLon);
                     }
                 }
 

@@ -659,15 +659,11 @@ namespace MidaDor
 
         public static string getOSName()
         {
-            OperatingSystem os = Environment.OSVersion;
-            PlatformID pid = os.Platform;
-
-            return pid.ToString();
+            return Environment.OSVersion.Platform.ToString();
         }
         public static string getOSVers()
         {
-            OperatingSystem os = Environment.OSVersion;
-            return os.ToString();
+            return Environment.OSVersion.ToString();
         }
     }
 }

@@ -176,8 +176,7 @@ namespace MidaDor
 			// times a factor that depends on differential mode. HDOP 2 without differential gives
 			// 10.8, shown as "~10.8".
 			if (Double.IsNaN(Utility.CurPoint.Accuracy) && !Double.IsNaN(Utility.CurPoint.Hdop) && Utility.CurPoint.Hdop > 0.1 && Utility.CurPoint.Fix > 0.5) {
-				Double equiv = Utility.CurPoint.Hdop * (Utility.CurPoint.Diff ? 1.7 : 5.4);
-				cur_accuracy = equiv;
+				cur_accuracy = Utility.CurPoint.Hdop * (Utility.CurPoint.Diff ? 1.7 : 5.4);
 			}
 			else
 				cur_accuracy = Utility.CurPoint.Accuracy;

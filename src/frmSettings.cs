@@ -373,8 +373,7 @@ namespace MidaDor {
         private static void modifyItem(ListViewItem item, string sub, SettingsItem setting, SettingsIcons icon) {
             // This relies on addItem having added exactly one sub item, so SubItems[1] exists on
             // every row.
-            ListViewItem.ListViewSubItem sub2 = item.SubItems[1];
-            sub2.Text = sub + "                                                            .";
+            item.SubItems[1].Text = sub + "                                                            .";
             // The Tag packs the row's SettingsItem into the bits above 8 and a SettingsIcons value
             // into the low byte. For example, ClearLock (17) with Checked (1) gives 17 << 8 + 1 =
             // 4353; 4353 >> 8 = 17 and 4353 % 256 = 1. The whole Tag is replaced, so the same

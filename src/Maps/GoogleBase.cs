@@ -40,9 +40,7 @@ namespace MidaDor.Maps
             int diff = 19 - GoogleZoomLevel;
             // Each zoom step halves the scale, e.g. zoom 17 gives 0.0096425 * 2^2 = 0.03857 arc
             // seconds per pixel.
-            double pixelsizedeg = m_ArcSecondsPerPixelAtMaxZoom * Math.Pow(2, diff);
-
-            return pixelsizedeg;
+            return m_ArcSecondsPerPixelAtMaxZoom * Math.Pow(2, diff);
         }
 
         /// <summary>
@@ -134,8 +132,7 @@ namespace MidaDor.Maps
         {
             // Generic 5 maps to Google 19; moving either way from 5 lowers it, so 4 and 6 both
             // give 18.
-            int GoogleZoomLevel = 19 - Math.Abs(GenericZoomLevel - 5);
-            return GoogleZoomLevel;         
+            return 19 - Math.Abs(GenericZoomLevel - 5);
         }
 
         protected string ReplaceZoomLevelToken(string URL, MapRequest mapRequest)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.IO;
 
 using System.Windows.Forms;
@@ -110,7 +109,7 @@ namespace MidaDor
                     Settings.RetainValuesList = new AttributeList()
                     {
                         AttrListName = pic_form.photoAttrList.AttrListName,
-                        AttrList = new List<Attribute>(pic_form.photoAttrList.AttrList.ToList())
+                        AttrList = new List<Attribute>(pic_form.photoAttrList.AttrList)
                     };
 
                     // Rename the file if the Settings.FilenameAttribute isn't set to NONE

@@ -50,7 +50,7 @@ namespace MidaDor
 					Settings.RetainValuesList.AttrList != null &&
 					Settings.RetainValuesList.AttrListName.Equals(_photoAttrListName))
 				{
-					photoAttrList.AttrList = new System.Collections.Generic.List<Attribute>(Settings.RetainValuesList.AttrList.ToList());
+					photoAttrList.AttrList = new System.Collections.Generic.List<Attribute>(Settings.RetainValuesList.AttrList);
 				}
 
 				updatePhoto();

@@ -524,7 +524,7 @@ namespace MidaDor
 			{
 				Cursor.Current = Cursors.WaitCursor;
 				
-				Settings.RetainValuesList = new AttributeList() { AttrListName = frm.photoAttrList.AttrListName, AttrList = new List<Attribute>(frm.photoAttrList.AttrList.ToList())};
+				Settings.RetainValuesList = new AttributeList() { AttrListName = frm.photoAttrList.AttrListName, AttrList = new List<Attribute>(frm.photoAttrList.AttrList)};
 				foreach (PhotoInfo pi in Settings.GroupPhotosList)
 				{
 					//set attributes

@@ -398,7 +398,6 @@ namespace MidaDor
         {
             lvAttributes.Visible = !showMap;
             pbMap.Visible = showMap;
-            pbMap.Visible = showMap;
 
             menuMapSep.Enabled = showMap;
             menuMapType.Enabled = showMap;
